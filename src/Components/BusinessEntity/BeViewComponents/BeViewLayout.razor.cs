@@ -1,0 +1,96 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Routing;
+using Microsoft.Extensions.Localization;
+using Microsoft.JSInterop;
+using Silver.Blazor.Components.General.Field;
+using Silver.Blazor.Extensions;
+using Silver.Blazor.Models;
+using Silver.Blazor.ExtendedServices;
+
+using Silver.Blazor.Services;
+using Silver.BusinessControllers;
+using Silver.BusinessEntities;
+using Silver.Common.Resources;
+using Silver.Core.Enums;
+using Silver.Extensions;
+using Silver.Models;
+using Silver.Models.BusinessEntities;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Buttons;
+using Syncfusion.Blazor.Inputs;
+using Syncfusion.Blazor.Navigations;
+using Syncfusion.Blazor.Navigations.Internal;
+
+namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
+
+public partial class BeViewLayout : SilverSolutionComponentBase
+{
+    private string mediaQuery;
+
+    [Inject]
+    private NavigationManager navManager { get; set; }
+
+    [Inject]
+    private ISubControllerRenderer SubControllerRenderer { get; set; }
+
+
+    [CascadingParameter(Name = "SbeEditState")]
+    public SbeEditState SbeEditState { get; set; }
+
+    protected override void OnParametersSet()
+    {
+        // Without a details layout nothing is rendered and mediaQuery keeps its previous value.
+        if (SbeEditState.SbeDetailsLayout != null)
+        {
+            // Uses the layout's column count as a pixel width, so a layout with 4 columns yields
+            // "max-width:4px".
+            mediaQuery = $"max-width:{SbeEditState.SbeDetailsLayout.Columns}px";
+        }
+    }
+    
+    private void HandleButtonClick(Silver.Models.Template.CardButton.BeViewButtonMode mode)
+    {
+        switch (mode)
+        {
+            // Restoring a deleted record puts the view back into edit mode and marks the record as
+            // changed.
+            case Models.Template.CardButton.BeViewButtonMode.RestoreFromDelete:
+                SbeEditState.EditMode = true;
+                SbeEditState.SetSbeChange(true);
+                break;
+            case Models.Template.CardButton.BeViewButtonMode.Cancel:
+                SbeEditState.ClickCancel();
+                break;
+            case Silver.Models.Template.CardButton.BeViewButtonMode.Delete:
+                SbeEditState.NotifyOnDelete();
+                break;
+            // Save and GoToMainPageOnSave raise the same save notification, and SaveAndNewCopy and
+            // DraftCopy share the copy notification.
+            case Models.Template.CardButton.BeViewButtonMode.Save:
+            case Silver.Models.Template.CardButton.BeViewButtonMode.GoToMainPageOnSave:
+                SbeEditState.NotifyOnSave();
+                break;
+            case Models.Template.CardButton.BeViewButtonMode.SaveAndNewCopy:
+            case Models.Template.CardButton.BeViewButtonMode.DraftCopy:
+                SbeEditState.NotifyOnSaveAndCopy();
+                break;
+            case Models.Template.CardButton.BeViewButtonMode.SaveAndNew:
+                SbeEditState.NotifyOnSaveAndNew();
+                break;
+        }
+    }
+    
+    /// <summary>
+    /// Cancels only tab changes that come from a swipe gesture, so clicking a header still switches
+    /// tabs while swiping across embedded forms or lists cannot flip the tab by accident.
+    /// </summary>
+    public void DisableSwiping(SelectingEventArgs args)
+    {
+        if (args.IsSwiped)
+        {
+            args.Cancel = true;
+        }
+    }
+}

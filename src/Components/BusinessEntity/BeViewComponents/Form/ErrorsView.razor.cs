@@ -1,0 +1,49 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply;
+using Silver.BusinessControllers;
+using Silver.BusinessEntities;
+using Silver.Core;
+using Silver.Models;
+using Silver.Models.EditModel.BusinessEntity;
+using Silver.Models.EditModel.BusinessEntity.Property;
+using Silver.Models.EditModel.BusinessEntity.Property.Input.DataOptions;
+using Silver.Models.SessionUser.BusinessEntityModels;
+using Silver.Security;
+using Silver.Tenant;
+using Silver.Blazor.ExtendedServices;
+
+namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
+{
+    /// <summary>
+    /// Renders one danger list item per error message, and nothing when the list is null or empty.
+    /// </summary>
+    public class ErrorsView : SilverSolutionComponentBase
+    {
+        [CascadingParameter(Name = "SbeEditState")]
+        public SbeEditState EditState { get; set; }
+
+        [Parameter]
+        public Errors Errors { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        {
+            // Skipping an empty list keeps an empty ul element out of the page.
+            if (Errors != null && Errors.Count > 0)
+            {
+                __builder.OpenElement(0, "ul");
+                __builder.AddAttribute(1, "class", "list-group");
+                foreach (var error in Errors)
+                {
+                    __builder.OpenElement(2, "li");
+                    __builder.AddAttribute(3, "class", "list-group-item list-group-item-danger");
+                    __builder.AddContent(4, error.Message);
+                    __builder.CloseElement();
+                }
+                __builder.CloseElement();
+            }
+        }
+    }
+}

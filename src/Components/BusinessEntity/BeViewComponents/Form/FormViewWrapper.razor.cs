@@ -1,0 +1,65 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Silver.Blazor.ExtendedServices;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Upsert;
+using Silver.Blazor.Components.BusinessEntity.Property;
+using Silver.Blazor.PageComponents.Dashboard;
+using Silver.BusinessControllers;
+using Silver.BusinessEntities;
+using Silver.BusinessEntities.Definitions;
+using Silver.Core.SqlStatementBuilder;
+using Silver.Extensions;
+using Silver.Models;
+using Silver.Models.EditModel.BusinessEntity;
+using Silver.Models.EditModel.BusinessEntity.Property;
+using Silver.Security;
+using Silver.Services;
+using Silver.Tenant;
+using Syncfusion.Blazor.Charts;
+using System.Collections.Generic;
+
+namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
+{
+    /// <summary>
+    /// Wraps the child content to suit the current layout: table and compact share a table body,
+    /// list uses a plain div.
+    /// </summary>
+    public class FormViewWrapper : SilverSolutionComponentBase
+    {
+        [Inject] IAppState appState { get; set; }
+
+        [Parameter]
+        public RenderFragment Child { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        {
+            // A layout mode not listed here renders nothing at all, not even the child content.
+            switch (appState.FormView)
+            {
+                case FormViewMode.Table:
+                case FormViewMode.Compact:
+                    __builder.OpenElement(0, "div");
+                    __builder.AddAttribute(1, "class", "table-wrapper");
+                    __builder.OpenElement(2, "table");
+                    __builder.AddAttribute(3, "class", "table-view");
+                    __builder.OpenElement(4, "tbody");
+                    // The child is placed inside the tbody, so in table layouts it is expected to
+                    // produce table rows.
+                    __builder.AddContent(5, Child);
+                    __builder.CloseElement();
+                    __builder.CloseElement();
+                    __builder.CloseElement();
+                    break;
+                case FormViewMode.List:
+                    __builder.OpenElement(6, "div");
+                    __builder.AddAttribute(7, "class", "form-wrapper");
+                    __builder.AddContent(8, Child);
+                    __builder.CloseElement();
+                    break;
+            }
+        }
+    }
+}

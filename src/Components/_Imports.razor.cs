@@ -1,0 +1,8 @@
+namespace Silver.Blazor.Components;
+/// <summary>
+/// Every component in this namespace derives from SilverSolutionComponentBase through this class.
+/// </summary>
+public class _Imports : SilverSolutionComponentBase
+{
+    
+}
