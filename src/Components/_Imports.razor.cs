@@ -2,7 +2,7 @@ namespace Silver.Blazor.Components;
 /// <summary>
 /// Every component in this namespace derives from SilverSolutionComponentBase through this class.
 /// </summary>
-public class _Imports : SilverSolutionComponentBase
+public partial class _Imports : SilverSolutionComponentBase
 {
     
 }

@@ -18,7 +18,6 @@ using Silver.Models.Actions;
 using Silver.Models.Template;
 using Silver.Blazor.Components.BusinessEntity.Property;
 using Silver.BusinessControllers;
-using AngleSharp.Dom;
 
 
 namespace Silver.Blazor.ExtendedServices

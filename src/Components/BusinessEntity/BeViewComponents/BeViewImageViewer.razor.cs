@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Silver.Blazor.Components.BusinessEntity.Property;
 using Silver.Blazor.ExtendedServices;
-using Silver.Blazor.Extensions;
 using Silver.BusinessEntities;
 
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;

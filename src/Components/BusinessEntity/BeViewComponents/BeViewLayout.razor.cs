@@ -4,24 +4,15 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.Extensions.Localization;
 using Microsoft.JSInterop;
-using Silver.Blazor.Components.General.Field;
-using Silver.Blazor.Extensions;
-using Silver.Blazor.Models;
 using Silver.Blazor.ExtendedServices;
 
-using Silver.Blazor.Services;
 using Silver.BusinessControllers;
 using Silver.BusinessEntities;
-using Silver.Common.Resources;
-using Silver.Core.Enums;
-using Silver.Extensions;
 using Silver.Models;
-using Silver.Models.BusinessEntities;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
-using Syncfusion.Blazor.Navigations.Internal;
 
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 

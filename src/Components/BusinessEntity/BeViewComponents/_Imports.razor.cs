@@ -7,6 +7,6 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 /// <summary>
 /// Base class for the component generated from the folder's imports file.
 /// </summary>
-public class _Imports : SilverSolutionComponentBase
+public partial class _Imports : SilverSolutionComponentBase
 {
 }

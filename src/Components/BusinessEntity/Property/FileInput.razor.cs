@@ -19,7 +19,6 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         [CascadingParameter(Name = "SbeEditState")] public ExtendedServices.SbeEditState SbeEditState { get; set; }
 
         [Inject] private NavigationManager navManager { get; set; }
-        [Inject] private Services.TempFile.ITempFileService tempFileService { get; set; }
 
 
         [Inject] private ExtendedServices.IAppState appState { get; set; }
@@ -229,6 +228,13 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             }
 
             Uploading = false;
+        }
+
+        private void FailedChunk(FailureEventArgs args)
+        {
+            Uploading = false;
+            Invalid = true;
+            ValidationError = DataBep.Name + " upload failed";
         }
     }
 }

@@ -8,11 +8,6 @@ using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models;
 using Silver.Models.EditModel.BusinessEntity;
-using Silver.Models.EditModel.BusinessEntity.Property;
-using Silver.Models.EditModel.BusinessEntity.Property.Input.DataOptions;
-using Silver.Models.SessionUser.BusinessEntityModels;
-using Silver.Security;
-using Silver.Tenant;
 using Silver.Blazor.ExtendedServices;
 
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form

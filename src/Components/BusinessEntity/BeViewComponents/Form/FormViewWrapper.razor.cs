@@ -4,21 +4,12 @@ using Microsoft.AspNetCore.Components.Web;
 using Silver.Blazor.ExtendedServices;
 using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form;
 using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply;
-using Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Upsert;
 using Silver.Blazor.Components.BusinessEntity.Property;
-using Silver.Blazor.PageComponents.Dashboard;
 using Silver.BusinessControllers;
 using Silver.BusinessEntities;
-using Silver.BusinessEntities.Definitions;
-using Silver.Core.SqlStatementBuilder;
-using Silver.Extensions;
 using Silver.Models;
 using Silver.Models.EditModel.BusinessEntity;
-using Silver.Models.EditModel.BusinessEntity.Property;
-using Silver.Security;
 using Silver.Services;
-using Silver.Tenant;
-using Syncfusion.Blazor.Charts;
 using System.Collections.Generic;
 
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form

@@ -7,7 +7,6 @@ using Silver.BusinessControllers;
 using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.EditModel.BusinessEntity;
-using Silver.Security;
 using Silver.Services;
 using System;
 using System.Threading.Tasks;

@@ -1,0 +1,21 @@
+using Silver.BusinessEntities;
+using Silver.Models.Actions;
+
+namespace Silver.Services
+{
+    /// <summary>
+    /// One queued run of a user action on a record.
+    /// </summary>
+    public class ActionHandler
+    {
+        public UserAction UserAction { get; set; }
+        public SilverUser User { get; set; }
+        public DateTime StartedAt { get; set; }
+        public IBusinessEntity BusinessEntity { get; set; }
+        public string DisplayLabel { get; set; }
+        public CancellationTokenSource Cancellation { get; set; }
+        public bool IsCompleted { get; set; }
+
+        public Task CancelAsync() => Cancellation.CancelAsync();
+    }
+}

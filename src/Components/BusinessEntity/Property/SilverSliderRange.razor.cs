@@ -1,0 +1,58 @@
+using System.Globalization;
+using Microsoft.AspNetCore.Components;
+using Silver.BusinessEntities;
+using Silver.Blazor.ExtendedServices;
+
+namespace Silver.Blazor.Components.BusinessEntity.Property
+{
+    /// <summary>
+    /// A start and an end slider over the property's range, writing into the property and its range end property.
+    /// </summary>
+    public partial class SilverSliderRange : SilverSolutionComponentBase, IDisposable
+    {
+        [CascadingParameter(Name = "SbeEditState")]
+        public SbeEditState SbeEditState { get; set; }
+
+        [Parameter]
+        public BusinessEntityProperty Sbep { get; set; }
+
+        [Parameter]
+        public BusinessEntityProperty EndRangeSbep { get; set; }
+
+        private double Min => Sbep.Mapping.Input.MinValue is double min ? min : 0;
+        private double Max => Sbep.Mapping.Input.MaxValue is double max ? max : 100;
+        private string Step => Sbep.Mapping.DataType == "int" ? "1" : "any";
+
+        protected override void OnInitialized()
+        {
+            SbeEditState.OnSbeChange += OnSbeChange;
+            SbeEditState.OnEditModeChange += OnEditModeChange;
+        }
+
+        private void OnSbeChange(bool changed) => InvokeAsync(StateHasChanged);
+
+        private void OnEditModeChange() => InvokeAsync(StateHasChanged);
+
+        public void Dispose()
+        {
+            if (SbeEditState is null) return;
+            SbeEditState.OnSbeChange -= OnSbeChange;
+            SbeEditState.OnEditModeChange -= OnEditModeChange;
+        }
+
+        private double Position(BusinessEntityProperty? sbep) =>
+            double.TryParse(sbep?.ValueToString, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : Min;
+
+        private static string Format(double value) => value.ToString(CultureInfo.InvariantCulture);
+
+        private void OnChange(BusinessEntityProperty sbep, ChangeEventArgs e)
+        {
+            if (sbep == null || !double.TryParse(e.Value?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
+            {
+                return;
+            }
+            object value = sbep.Mapping.DataType == "int" ? (int)Math.Round(v) : v;
+            SbeEditState.UpdateItem(sbep.BaseMappingBaseEntityPropertyName, value);
+        }
+    }
+}
