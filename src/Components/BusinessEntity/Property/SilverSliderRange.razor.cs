@@ -51,7 +51,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             {
                 return;
             }
-            object value = sbep.Mapping.DataType == "int" ? (int)Math.Round(v) : v;
+            object value = sbep.Mapping.DataType == "int" ? (object)(int)Math.Round(v) : v;
             SbeEditState.UpdateItem(sbep.BaseMappingBaseEntityPropertyName, value);
         }
     }
