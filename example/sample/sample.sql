@@ -31,7 +31,7 @@ CREATE TABLE Products (
 CREATE TABLE Reviews (ReviewId INTEGER PRIMARY KEY, ProductId INTEGER NOT NULL, Rating INTEGER, Comment TEXT);
 CREATE TABLE Orders (OrderId INTEGER PRIMARY KEY, ProductId INTEGER NOT NULL, Customer TEXT, Quantity INTEGER);
 CREATE TABLE Comments (CommentId INTEGER PRIMARY KEY, ProductId INTEGER NOT NULL, ParentId INTEGER, Author TEXT, Text TEXT);
-CREATE TABLE Quotes (QuoteId INTEGER PRIMARY KEY, ProductName TEXT, Price REAL, Note TEXT);
+CREATE TABLE Quotes (QuoteId INTEGER PRIMARY KEY, ProductName TEXT, Price REAL CHECK (Price >= 0), Note TEXT);
 
 INSERT INTO Categories VALUES (1, 'Tools'), (2, 'Garden');
 INSERT INTO SubCategories VALUES (1, 1, 'Hammers'), (2, 1, 'Saws'), (3, 2, 'Hoses'), (4, 2, 'Seeds');

@@ -356,9 +356,9 @@ namespace Silver.Blazor.ExtendedServices
                                     string value = valueEvaluatorService.GetParameterValue(EventTrigger.DynamicValue, action);
                                     // The && binds tighter than ||, so any "float" property takes
                                     // this path, and TreatAsBoolean is checked only for "int".
-                                    if (property.Mapping.DataType == "float"
-                                        || property.Mapping.DataType == "int"
-                                        && property.Mapping.Base.TreatAsBoolean == false)
+                                    if (bep.Mapping.DataType == "float"
+                                        || bep.Mapping.DataType == "int"
+                                        && bep.Mapping.Base.TreatAsBoolean == false)
                                     {
                                         SilverActionResult pResult = mathService.CalculateExpression(value);
                                         if (pResult.Result == SilverActionResult.SilverActionsResults.Success)
@@ -368,7 +368,7 @@ namespace Silver.Blazor.ExtendedServices
                                             // again.
                                             if (bep.ValueToString != pResult.ResultObject.ToString())
                                             {
-                                                if (property.Mapping.DataType == "int")
+                                                if (bep.Mapping.DataType == "int")
                                                 {
                                                     // Clamping uses the target's Min/MaxValue only when
                                                     // they are boxed doubles. For example, a result of
@@ -402,8 +402,8 @@ namespace Silver.Blazor.ExtendedServices
                                             }
                                         }
                                     }
-                                    else if (property.Mapping.DataType == "datetime"
-                                        || property.Mapping.DataType == "date")
+                                    else if (bep.Mapping.DataType == "datetime"
+                                        || bep.Mapping.DataType == "date")
                                     {
 
                                         // A date that fails to parse leaves the target unchanged.

@@ -157,6 +157,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         if (SbeEditState.UpdateOnConfirm)
         {
             await controllerService.UpsertSbeAsync(SbeEditState.Sbe, SbeEditState.SuppressActionNotification, SbeEditState.SuppressActionError);
+            errors = [.. controllerService.Errors];
             // Create and change actions run only when the upsert left no errors in the controller
             // service.
             if (controllerService.Errors.Count == 0)

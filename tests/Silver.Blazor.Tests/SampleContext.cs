@@ -1,0 +1,78 @@
+using Bunit;
+using Bunit.Rendering;
+using Example;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using Silver.Application;
+using Silver.Blazor.Components.BusinessEntity.BeViewComponents;
+using Silver.Blazor.ExtendedServices;
+using Silver.Models.Template;
+using Silver.Services;
+using Syncfusion.Blazor.Popups;
+
+namespace Silver.Blazor.Tests;
+
+/// <summary>
+/// A bUnit context joined as the example joins the library: AddSilverBlazor over a fresh copy of the
+/// sample solution and its database.
+/// </summary>
+public abstract class SampleContext : BunitContext
+{
+    protected readonly SilverSolution Solution;
+    protected readonly IControllerService Controllers;
+    private readonly string folder;
+
+    protected SampleContext()
+    {
+        folder = Directory.CreateTempSubdirectory("silver-tests").FullName;
+        foreach (var file in new[] { "solution.json", "sample.sql" })
+        {
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "sample", file), Path.Combine(folder, file));
+        }
+        Services.AddSilverBlazor(Path.Combine(folder, "solution.json"));
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Solution = Services.GetRequiredService<ISolutionService>().GetSolution();
+        SampleDatabase.EnsureCreated(Solution.Configuration.ConnectionString, Path.Combine(folder, "sample.sql"));
+        Controllers = Services.GetRequiredService<IControllerService>();
+    }
+
+    /// <summary>The edit state the example's record page builds for a stored record.</summary>
+    protected SbeEditState EditState(string controller, string key, BeCard? card = null)
+    {
+        var bc = Controllers.GetController(controller);
+        var sbe = Controllers.GetSbeAsync(bc, key).GetAwaiter().GetResult();
+        return new SbeEditState(Solution, bc, sbe, card, Services);
+    }
+
+    /// <summary>Renders the dialog provider of the host's layout beside BEView, with the host's cascades.</summary>
+    protected IRenderedComponent<ContainerFragment> RenderView(SbeEditState state, EventCallback<string> onComplete = default) => Render(builder =>
+    {
+        builder.OpenComponent<SfDialogProvider>(0);
+        builder.CloseComponent();
+        builder.OpenComponent<CascadingValue<SilverSolution>>(1);
+        builder.AddComponentParameter(2, "Name", "Solution");
+        builder.AddComponentParameter(3, "Value", Solution);
+        builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(inner =>
+        {
+            inner.OpenComponent<CascadingValue<SbeEditState>>(0);
+            inner.AddComponentParameter(1, "Name", "SbeEditState");
+            inner.AddComponentParameter(2, "Value", state);
+            inner.AddComponentParameter(3, "ChildContent", (RenderFragment)(view =>
+            {
+                view.OpenComponent<BEView>(0);
+                view.AddComponentParameter(1, "OnCompelete", onComplete);
+                view.CloseComponent();
+            }));
+            inner.CloseComponent();
+        }));
+        builder.CloseComponent();
+    });
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(folder, true);
+    }
+}
