@@ -9,7 +9,9 @@ namespace Silver.BusinessEntities
         {
             Configuration = configuration;
             EditMode = editMode;
-            Properties = configuration.Properties.Select(mapping => new BusinessEntityProperty(mapping)).ToList();
+            // Each record gets its own copy of the mappings, so a change to one record's mapping (a copy action's
+            // input rules) leaves the solution's configuration as it is.
+            Properties = configuration.Properties.Select(mapping => new BusinessEntityProperty(mapping.Copy())).ToList();
         }
 
         public BusinessEntityDataConfiguration Configuration { get; }

@@ -28,7 +28,7 @@ namespace Silver.BusinessEntities
         public bool ReadOnly { get; set; }
         public bool HideFromUI { get; set; }
         public object? LookUpValue { get; set; }
-        public object? UIValue => LookUpValue ?? Value;
+        public object? UIValue => LookUpValue ?? (Value is DateTime ? ValueToString : Value);
 
         public object? Value
         {

@@ -9,6 +9,8 @@ namespace Silver.BusinessEntities
     /// </summary>
     public class PropertyMapping
     {
+        public PropertyMapping Copy() => System.Text.Json.JsonSerializer.Deserialize<PropertyMapping>(System.Text.Json.JsonSerializer.Serialize(this))!;
+
         public string PropertyName { get; set; }
         public string DataType { get; set; }
         public string? DataStorage { get; set; }

@@ -1,4 +1,6 @@
+using AngleSharp.Dom;
 using Bunit;
+using Bunit.Rendering;
 using Xunit;
 
 namespace Silver.Blazor.Tests;
@@ -6,14 +8,68 @@ namespace Silver.Blazor.Tests;
 public class ShowRecordTests : SampleContext
 {
     [Fact]
-    public void DefaultLayoutGroupsFieldsByHeaderAndShowsTheirValues()
+    public void DefaultLayoutShowsTheRecordGroupedOrderedAndThroughItsViewers()
     {
+        Solution.BusinessEntities.Single(x => x.Name == "Product").Data.Properties.Single(x => x.PropertyName == "Name").OrdinalPosition = 9;
         var view = RenderView(EditState("Products", "1"));
 
-        view.WaitForAssertion(() => Assert.Contains(view.FindAll(".title-container h3"), x => x.TextContent == "Claw hammer"));
-        var headers = view.FindAll(".beview-form-header .Header").Select(x => x.TextContent).ToList();
-        Assert.Equal(headers.OrderBy(x => x, StringComparer.Ordinal), headers);
-        Assert.Contains("********", view.Markup);
-        Assert.Contains("Tools", view.Markup);
+        view.WaitForAssertion(() => Assert.Equal(["Product", "Claw hammer"], view.FindAll(".beview-control-bar h3").Select(x => x.TextContent)));
+        var buttons = view.FindAll(".action-buttons button").Select(x => x.TextContent.Trim()).ToList();
+        Assert.All(new[] { "Edit", "Delete", "Greet", "Make quote", "Recalculate" }, x => Assert.Contains(x, buttons));
+        var headers = view.Find(".BeViewForm-container").QuerySelectorAll(".beview-form-header");
+        Assert.Equal(["Availability", "Classification", "General", "Media", "Stock"], headers.Select(x => x.TextContent));
+        Assert.Equal(["Description", "Active", "In stock", "Name"], headers[2].NextElementSibling!.Labels());
+        Assert.Contains("required", view.Field("Name").QuerySelector(".label .label")!.ClassList);
+        Assert.Equal(["Tools", "Hammers"], new[] { "Category", "Sub category" }.Select(x => view.Value(x)));
+        Assert.NotNull(view.Field("Active").QuerySelector("i.fa-check.text-success"));
+        Assert.NotNull(view.Field("In stock").QuerySelector("i.fa-check-square"));
+        Assert.Equal("steel", view.Field("Description").QuerySelector(".markup-wrapper b")?.TextContent);
+        Assert.StartsWith("data:image/png;base64,iVBOR", view.Field("Photo").QuerySelector("img.thumbnail")?.GetAttribute("src"));
+        Assert.DoesNotContain("Secret", view.Find(".BeViewForm-container").Labels());
+
+        view.Find(".visibility-slider-container input").Input("3");
+        Assert.Equal("********", view.Value("Secret"));
+        Assert.Equal("HAM-001", view.Field("SKU").QuerySelector(".sf-barcode .code-text")?.TextContent);
+        Assert.Equal("https://example.org/hammer", view.Field("Link").QuerySelector(".sf-qrcode .code-text")?.TextContent);
+        Assert.StartsWith("manual.txt", view.Value("Manual"));
+        view.Field("Manual").QuerySelector("button")!.Click();
+        Assert.Equal("manual.txt", JSInterop.VerifyInvoke("silverBlazor.downloadFileFromByteArray").Arguments[0]);
+    }
+
+    [Theory]
+    [InlineData(1, "Name", "/record/Products/1")]
+    [InlineData(2, "SKU", null)]
+    public void OnlyAPropertyWithANavigationUrlLinksToItsEvaluatedUrl(int level, string label, string? href)
+    {
+        var view = RenderView(EditState("Products", "1"));
+        view.Find(".visibility-slider-container input").Input(level.ToString());
+
+        Assert.Equal(href, view.Field(label).QuerySelector(".value a")?.GetAttribute("href"));
+    }
+}
+
+/// <summary>Finds the fields and buttons of a rendered BEView by their visible text.</summary>
+internal static class BeViewQueries
+{
+    public static IElement Field(this IRenderedComponent<ContainerFragment> view, string label)
+        => view.Wait(() => view.FindAll(".sbep-container").FirstOrDefault(x => x.QuerySelector(".label .label")?.TextContent.Trim() == label));
+
+    public static string Value(this IRenderedComponent<ContainerFragment> view, string label)
+        => view.Field(label).QuerySelector(".value")!.TextContent.Trim();
+
+    public static void Enter(this IRenderedComponent<ContainerFragment> view, string label, string text)
+        => view.Wait(() => view.Field(label).QuerySelector("input")).Change(text);
+
+    public static string[] Labels(this IElement scope)
+        => scope.QuerySelectorAll(".sbep-container .label .label").Select(x => x.TextContent.Trim()).ToArray();
+
+    public static void ClickButton(this IRenderedComponent<ContainerFragment> view, string scope, string text)
+        => view.Wait(() => view.FindAll(scope + " button").FirstOrDefault(x => x.TextContent.Trim() == text)).Click();
+
+    private static IElement Wait(this IRenderedComponent<ContainerFragment> view, Func<IElement?> find)
+    {
+        IElement? found = null;
+        view.WaitForState(() => (found = find()) != null);
+        return found!;
     }
 }

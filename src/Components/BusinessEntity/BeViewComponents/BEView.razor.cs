@@ -74,6 +74,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         SbeEditState.OnCopyActionClick += HandleCopyActionClick;
         SbeEditState.OnCancelClick += HandleCancelClick;
         SbeEditState.OnSbeChange += HandleSbeChange;
+        SbeEditState.OnUserActionClick += HandleUserActionClick;
 
         SbeEditState.OnActionButtonClick += HandleActionButton;
     }
@@ -89,6 +90,8 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     private void HandleCopyActionClick(SilverCopyAction silverCopyAction) => RunCopyAction(silverCopyAction);
     private async void HandleCancelClick() => await CancelEdit();
     private void HandleSbeChange(bool sbeChanged) => InvokeAsync(StateHasChanged);
+    // A user action may have changed the record; raising the change again redraws its inputs.
+    private void HandleUserActionClick(UserAction userAction) => SbeEditState.SetSbeChange(SbeEditState.SbeChanged);
 
     private void UnsubscribeFromEvents()
     {
@@ -101,6 +104,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         subscribedEditState.OnCopyActionClick -= HandleCopyActionClick;
         subscribedEditState.OnCancelClick -= HandleCancelClick;
         subscribedEditState.OnSbeChange -= HandleSbeChange;
+        subscribedEditState.OnUserActionClick -= HandleUserActionClick;
 
         subscribedEditState.OnActionButtonClick -= HandleActionButton;
 

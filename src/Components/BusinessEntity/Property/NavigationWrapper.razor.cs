@@ -69,7 +69,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 string parameterizedUrl = valueEvaluatorService.GetParameterValue(BusinessEntityProperty.Mapping.Label.NavigationUrl, BusinessEntity);
 
                 // Ensure the evaluated URL is properly encoded to avoid invalid URIs
-                navigationUrl = Uri.EscapeDataString(parameterizedUrl);
+                navigationUrl = Uri.EscapeUriString(parameterizedUrl);
             }
 
             return base.OnParametersSetAsync();

@@ -145,6 +145,12 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
                 __builder.OpenElement(1, "div");
                 var __built_class_0 = "BeViewForm-container " + (getFormClass());
                 __builder.AddAttribute(2, "class", __built_class_0);
+                if (HasImage)
+                {
+                    __builder.OpenComponent<BeViewImageViewer>(31);
+                    __builder.AddComponentParameter(32, "ImageBeps", GetImages());
+                    __builder.CloseComponent();
+                }
                 // Sections are ordered by header text, so an empty header (which sorts first)
                 // places the headerless fields at the top.
                 foreach (var group in form.OrderBy(x => x.Key))

@@ -93,13 +93,11 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         }
 
         /// <summary>
-        /// Only the top-level view loads replies; in a nested view the list stays as it is and only
-        /// isLoading is cleared.
+        /// The top-level view loads the record's replies, a nested view the replies to its own reply.
         /// </summary>
         public async Task LoadReplies()
         {
-            var isMain = isMainSbe();
-            if (isMain)
+            if (SbeEditState != null)
             {
                 var canRetrieve = await methodEval.EvaluateRetrieve(SbeEditState.SilverBc, SbeEditState.Sbe.Data);
                 if (canRetrieve)

@@ -1,0 +1,139 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Silver.BusinessEntities;
+using Silver.Blazor.ExtendedServices;
+using Silver.Models;
+using Xunit;
+
+namespace Silver.Blazor.Tests;
+
+public class EditSaveDeleteTests : SampleContext
+{
+    private readonly List<string?> completions = new();
+
+    private EventCallback<string> OnComplete => EventCallback.Factory.Create<string>(this, completions.Add);
+
+    private List<IBusinessEntity> Products() => Controllers.GetSbelAsync(Controllers.GetController("Products"), []).Result.Select(x => x.Data).ToList();
+
+    private static string Text(IBusinessEntity record, string property) => record.Property(property)!.ValueToString;
+
+    private SbeEditState NewProductState()
+    {
+        var bc = Controllers.GetController("Products");
+        return new SbeEditState(Solution, bc, Controllers.GetNewSbe(bc).Result, null, Services) { EditMode = true };
+    }
+
+    [Theory]
+    [InlineData("1", "Update", "Changed", "1")]
+    [InlineData(null, "Add", "Created", "")]
+    public void SaveConfirmsStoresTheRecordRunsItsEventActionAndLeavesEditMode(string? key, string answer, string status, string changes)
+    {
+        var state = key == null ? NewProductState() : EditState("Products", key);
+        var view = RenderView(state, OnComplete);
+        if (key != null) view.ClickButton(".action-buttons", "Edit");
+        view.Enter("Name", "Bow saw");
+        view.ClickButton(".action-buttons", "Save");
+        view.ClickButton(".sf-dialog-footer", answer);
+
+        view.WaitForAssertion(() => Assert.Equal("saved", Assert.Single(completions)));
+        var stored = Products().Single(x => x.EntityIdentifier == state.Sbe.Data.EntityIdentifier);
+        Assert.Equal(["Bow saw", status, changes], new[] { "Name", "Status", "ChangeCount" }.Select(x => Text(stored, x)));
+        Assert.False(state.EditMode);
+        Assert.Empty(view.Find(".BeViewForm-container").QuerySelectorAll("input"));
+    }
+
+    [Fact]
+    public void AnEmptyRequiredFieldStopsTheSaveWithItsMessage()
+    {
+        var view = RenderView(EditState("Products", "1"));
+        view.ClickButton(".action-buttons", "Edit");
+        view.Enter("Name", "");
+        view.ClickButton(".action-buttons", "Save");
+
+        view.WaitForAssertion(() => Assert.Equal("Name is Required!", view.Field("Name").QuerySelector(".invalid-feedback")?.TextContent));
+        Assert.Empty(view.FindAll(".sf-dialog-footer"));
+        Assert.Equal("Claw hammer", Text(Products()[0], "Name"));
+    }
+
+    [Theory]
+    [InlineData("Delete", "1", "Deleted")]
+    [InlineData("Cancel", "1,2", "Created")]
+    public void DeleteAsksForConfirmationThenRemovesTheRecordAndRunsOnDelete(string answer, string keys, string status)
+    {
+        var state = EditState("Products", "2");
+        var view = RenderView(state, OnComplete);
+        view.ClickButton(".action-buttons", "Delete");
+        view.ClickButton(".sf-dialog-footer", answer);
+
+        view.WaitForAssertion(() => Assert.Single(completions));
+        Assert.Equal(keys, string.Join(",", Products().Select(x => x.EntityIdentifier)));
+        Assert.Equal(status, Text(state.Sbe.Data, "Status"));
+        Assert.Empty(view.FindAll(".sf-dialog-footer"));
+    }
+
+    [Fact]
+    public void CancelInEditModeWritesNothingAndCompletes()
+    {
+        var state = EditState("Products", "1");
+        var view = RenderView(state, OnComplete);
+        view.ClickButton(".action-buttons", "Edit");
+        view.Enter("Note", "Unsaved");
+        view.ClickButton(".action-buttons", "Cancel");
+
+        view.WaitForAssertion(() => Assert.Single(completions));
+        Assert.False(state.EditMode);
+        Assert.Equal("", Text(Products()[0], "Note"));
+    }
+
+    [Theory]
+    [InlineData("Save and copy", "Claw hammer", "Kept")]
+    [InlineData("Save and new", "", "")]
+    public void SaveAndCopyOrNewStoresTheRecordAndOpensANewOneInEditMode(string button, string name, string note)
+    {
+        var state = EditState("Products", "1");
+        var view = RenderView(state);
+        view.ClickButton(".action-buttons", "Edit");
+        view.Enter("Note", "Kept");
+        view.ClickButton(".action-buttons", button);
+
+        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode));
+        Assert.True(state.EditMode);
+        Assert.Null(state.Sbe.Data.KeyProperty.Value);
+        Assert.Equal([name, note], new[] { "Name", "Note" }.Select(x => view.Field(x).QuerySelector("input")!.GetAttribute("value") ?? ""));
+        Assert.Equal("Kept", Text(Products()[0], "Note"));
+
+        view.Enter("Name", "Second");
+        view.ClickButton(".action-buttons", "Save");
+        view.ClickButton(".sf-dialog-footer", "Add");
+        view.WaitForAssertion(() => Assert.Equal(3, Products().Count));
+        Assert.Equal(note, Text(Products()[2], "Note"));
+    }
+
+    [Theory]
+    [InlineData("4.5", "5", 22.5)]
+    [InlineData("500", "1000", 100000.0)]
+    public void ChangingQuantityWritesTheTotalByTheTargetsTypeWithinItsMaxValue(string price, string quantity, double total)
+    {
+        var state = EditState("Products", "1");
+        var view = RenderView(state);
+        view.ClickButton(".action-buttons", "Edit");
+        view.Enter("Unit price", price);
+        view.Enter("Quantity", quantity);
+
+        view.WaitForAssertion(() => Assert.Equal(total, state.Sbe.Data.Property("Total")!.Value));
+    }
+
+    [Fact]
+    public void EventTriggersWorkOnTheRecordThatSaveAndNewOpens()
+    {
+        var state = EditState("Products", "1");
+        var view = RenderView(state);
+        view.ClickButton(".action-buttons", "Edit");
+        view.ClickButton(".action-buttons", "Save and new");
+        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode));
+        view.Enter("Unit price", "2");
+        view.Enter("Quantity", "4");
+
+        view.WaitForAssertion(() => Assert.Equal(8.0, state.Sbe.Data.Property("Total")!.Value));
+    }
+}

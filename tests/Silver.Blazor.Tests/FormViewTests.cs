@@ -1,0 +1,48 @@
+using Bunit;
+using Xunit;
+
+namespace Silver.Blazor.Tests;
+
+public class FormViewTests : SampleContext
+{
+    private static readonly string[] RaisedLabels = ["Data sheet", "Link", "Manual", "Order quantity", "SKU", "Secret"];
+
+    [Fact]
+    public void TheSwitcherButtonsSetTheFormsView()
+    {
+        var view = RenderView(EditState("Products", "1"));
+        string[] classes = ["Form", "Table", "Table Compact"];
+
+        foreach (var i in new[] { 1, 2, 0 })
+        {
+            view.WaitForState(() => view.FindAll(".view-modes-container button").Count == 3);
+            view.FindAll(".view-modes-container button")[i].Click();
+            view.WaitForAssertion(() => Assert.Equal("BeViewForm-container " + classes[i], view.Find(".BeViewForm-container").ClassName));
+            Assert.Contains("active", view.FindAll(".view-modes-container button")[i].ClassList);
+        }
+    }
+
+    [Fact]
+    public void TheRequiredOnlySwitchLeavesTheRequiredFields()
+    {
+        var view = RenderView(EditState("Products", "1"));
+        view.WaitForState(() => view.FindAll(".required-switch input").Count == 1);
+        view.Find(".required-switch input").Change(true);
+
+        view.WaitForAssertion(() => Assert.Equal(["Name"], view.Find(".BeViewForm-container").Labels()));
+        Assert.Equal("Required", view.Find(".required-switch .form-check-label").TextContent);
+    }
+
+    [Theory]
+    [InlineData(1, "")]
+    [InlineData(2, "Data sheet,Manual,Order quantity,SKU")]
+    [InlineData(3, "Data sheet,Link,Manual,Order quantity,SKU,Secret")]
+    public void ThePrioritySliderShowsTheFieldsUpToItsLevel(int level, string shown)
+    {
+        var view = RenderView(EditState("Products", "1"));
+        view.WaitForState(() => view.FindAll(".visibility-slider-container input").Count == 1);
+        view.Find(".visibility-slider-container input").Input(level.ToString());
+
+        view.WaitForAssertion(() => Assert.Equal(shown, string.Join(",", view.Find(".BeViewForm-container").Labels().Intersect(RaisedLabels).Order())));
+    }
+}
