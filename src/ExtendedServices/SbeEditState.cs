@@ -111,7 +111,20 @@ namespace Silver.Blazor.ExtendedServices
         public bool SuppressActionError { get; set; }=false;
         public bool ShowAsActionForm { get; set; }=false;
         public SilverBusinessController SilverBc { get; set; }
-        public SilverBusinessEntity Sbe { get; set; }
+        private SilverBusinessEntity sbe;
+        /// <summary>
+        /// A record set here, in the constructor or later (save and new, a reload), gets the
+        /// controller's event triggers.
+        /// </summary>
+        public SilverBusinessEntity Sbe
+        {
+            get { return sbe; }
+            set
+            {
+                sbe = value;
+                SubscribeEventTriggers(SilverBc, value);
+            }
+        }
         public bool SbeChanged { get; set; } = false;
         public event Action<bool> OnSbeChange;
         public event Action<BusinessEntityProperty> OnInvalidProperty;
@@ -320,7 +333,6 @@ namespace Silver.Blazor.ExtendedServices
                 }
             }
 
-            SubscribeEventTriggers(SilverBc, sbe);
         }
 
         /// <summary>

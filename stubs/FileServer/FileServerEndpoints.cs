@@ -20,9 +20,9 @@ namespace Stubs.FileServer
         public static IEndpointRouteBuilder MapFileServerStandIn(this IEndpointRouteBuilder app, string prefix, string? folder = null)
         {
             var root = folder ?? Path.Combine(Path.GetTempPath(), "silver-fileserver");
-            prefix = "/" + prefix.Trim('/');
+            var group = app.MapGroup("/" + prefix.Trim('/')).AllowAnonymous().DisableAntiforgery();
 
-            app.MapPost(prefix, async (HttpRequest request) =>
+            group.MapPost("", async (HttpRequest request) =>
             {
                 if (!request.HasFormContentType) return Results.BadRequest("Expected a multipart form.");
                 var form = await request.ReadFormAsync();
@@ -39,9 +39,9 @@ namespace Stubs.FileServer
                     form.ToDictionary(x => x.Key, x => x.Value.ToString()));
                 await File.WriteAllTextAsync(Path.Combine(directory, InfoFile), JsonSerializer.Serialize(info));
                 return Results.Json(new { fileKey = key, fileName });
-            }).DisableAntiforgery();
+            });
 
-            app.MapGet(prefix + "/{key}", async (string key, string? fileName) =>
+            group.MapGet("/{key}", async (string key, string? fileName) =>
             {
                 if (!Guid.TryParseExact(key, "N", out _)) return Results.NotFound();
                 var directory = Path.Combine(root, key);

@@ -14,7 +14,11 @@ namespace Syncfusion.Blazor.Inputs
     /// </summary>
     public class SfUploader : ComponentBase
     {
-        private static readonly HttpClient Http = new();
+        /// <summary>Trusts any certificate of a loopback host, so a development host can post to itself.</summary>
+        private static readonly HttpClient Http = new(new HttpClientHandler
+        {
+            ServerCertificateCustomValidationCallback = (request, _, _, errors) => errors == System.Net.Security.SslPolicyErrors.None || request.RequestUri.IsLoopback
+        });
 
         [Inject] private NavigationManager Navigation { get; set; }
 

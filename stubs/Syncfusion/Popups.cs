@@ -51,42 +51,43 @@ namespace Syncfusion.Blazor.Popups
             builder.AddAttribute(2, "style", "position:fixed;inset:0;z-index:1055;display:flex;align-items:center;justify-content:center;"
                 + (IsModal ? "background:rgba(0,0,0,.45);" : "pointer-events:none;"));
             builder.AddAttribute(3, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
-            builder.OpenElement(4, "div");
-            builder.AddAttribute(5, "class", "sf-dialog modal-content position-relative shadow");
-            builder.AddAttribute(6, "role", "dialog");
-            builder.AddAttribute(7, "tabindex", "-1");
-            builder.AddAttribute(8, "style", $"pointer-events:auto;width:{Width ?? "auto"};max-width:95vw;max-height:95vh;overflow:auto;"
+            builder.AddEventStopPropagationAttribute(4, "onkeydown", true);
+            builder.OpenElement(5, "div");
+            builder.AddAttribute(6, "class", "sf-dialog modal-content position-relative shadow");
+            builder.AddAttribute(7, "role", "dialog");
+            builder.AddAttribute(8, "tabindex", "-1");
+            builder.AddAttribute(9, "style", $"pointer-events:auto;width:{Width ?? "auto"};max-width:95vw;max-height:95vh;overflow:auto;"
                 + (MinHeight != null ? $"min-height:{MinHeight};" : ""));
             if (ShowCloseIcon)
             {
-                builder.OpenElement(9, "button");
-                builder.AddAttribute(10, "type", "button");
-                builder.AddAttribute(11, "class", "btn-close sf-dialog-close position-absolute top-0 end-0 m-2");
-                builder.AddAttribute(12, "aria-label", "Close");
-                builder.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseAsync));
+                builder.OpenElement(10, "button");
+                builder.AddAttribute(11, "type", "button");
+                builder.AddAttribute(12, "class", "btn-close sf-dialog-close position-absolute top-0 end-0 m-2");
+                builder.AddAttribute(13, "aria-label", "Close");
+                builder.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CloseAsync));
                 builder.CloseElement();
             }
             if (!string.IsNullOrEmpty(Header))
             {
-                builder.OpenElement(14, "div");
-                builder.AddAttribute(15, "class", "modal-header");
-                builder.OpenElement(16, "h5");
-                builder.AddAttribute(17, "class", "modal-title");
-                builder.AddContent(18, Header);
+                builder.OpenElement(15, "div");
+                builder.AddAttribute(16, "class", "modal-header");
+                builder.OpenElement(17, "h5");
+                builder.AddAttribute(18, "class", "modal-title");
+                builder.AddContent(19, Header);
                 builder.CloseElement();
                 builder.CloseElement();
             }
             if (!string.IsNullOrEmpty(Content))
             {
-                builder.OpenElement(19, "div");
-                builder.AddAttribute(20, "class", "modal-body");
-                builder.AddContent(21, Content);
+                builder.OpenElement(20, "div");
+                builder.AddAttribute(21, "class", "modal-body");
+                builder.AddContent(22, Content);
                 builder.CloseElement();
             }
-            builder.OpenComponent<CascadingValue<SfDialog>>(22);
-            builder.AddComponentParameter(23, "Value", this);
-            builder.AddComponentParameter(24, "IsFixed", true);
-            builder.AddComponentParameter(25, "ChildContent", ChildContent);
+            builder.OpenComponent<CascadingValue<SfDialog>>(23);
+            builder.AddComponentParameter(24, "Value", this);
+            builder.AddComponentParameter(25, "IsFixed", true);
+            builder.AddComponentParameter(26, "ChildContent", ChildContent);
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseElement();

@@ -11,6 +11,12 @@ namespace Silver.Blazor.Tests;
 public class ActionQueueTests : SampleContext
 {
     private IActionQueueService Queue => Services.GetRequiredService<IActionQueueService>();
+    private bool wedged;
+
+    protected override void Dispose(bool disposing)
+    {
+        if (!wedged) base.Dispose(disposing);
+    }
 
     [Fact]
     public void QueueListShowsTheRecordsRunAndCancelsOne()
@@ -19,14 +25,14 @@ public class ActionQueueTests : SampleContext
         Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']"));
 
         view.Button("Restock (slow)").Click();
-        view.WaitForAssertion(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
+        view.Eventually(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
         var cells = view.FindAll(".sf-dialog tbody tr td").Select(td => td.TextContent).ToList();
         Assert.Equal(["Restock", "demo", "Products", "Claw hammer"], cells.Where((_, i) => i is 0 or 1 or 3 or 4));
         view.Find(".sf-dialog tbody .fa-times").ParentElement.Click();
         view.Button("Accept").Click();
 
-        view.WaitForAssertion(() => Assert.Empty(Queue.InQueueActions));
-        view.WaitForAssertion(() => Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']")));
+        view.Eventually(() => Assert.Empty(Queue.InQueueActions));
+        view.Eventually(() => Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']")));
     }
 
     [Fact]
@@ -36,13 +42,13 @@ public class ActionQueueTests : SampleContext
         view.Button("Restock (slow)").Click();
         _ = EditState("Products", "1").ClickUserActionButton(Solution.UserActions.Single(a => a.ActionId == "product-restock"));
 
-        view.WaitForAssertion(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
-        view.WaitForAssertion(() => Assert.Equal(2, view.FindAll(".sf-dialog tbody tr").Count));
+        view.Eventually(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
+        view.Eventually(() => Assert.Equal(2, view.FindAll(".sf-dialog tbody tr").Count));
         view.Button("Cancel all").Click();
-        view.WaitForAssertion(() => Assert.Equal("Do you want to cancel 2 actions ?", view.Find(".sf-dialog .modal-body").TextContent));
+        view.Eventually(() => Assert.Equal("Do you want to cancel 2 actions ?", view.Find(".sf-dialog .modal-body").TextContent));
         view.Button("Accept").Click();
 
-        view.WaitForAssertion(() => Assert.Empty(Queue.InQueueActions));
+        view.Eventually(() => Assert.Empty(Queue.InQueueActions));
     }
 
     [Theory]
@@ -50,11 +56,11 @@ public class ActionQueueTests : SampleContext
     [InlineData("2", Access.BusinessEntity, null, false)]
     [InlineData("2", Access.BusinessEntityList, "Products", true)]
     [InlineData("1", Access.BusinessEntityList, "ProductOverview", false)]
-    public void TableListsOnlyTheRunsOfItsScope(string key, Access access, string controller, bool listed)
+    public void TableListsOnlyTheRunsOfItsScope(string key, Access access, string? controller, bool listed)
     {
         var view = RenderView(EditState("Products", "1"));
         view.Button("Restock (slow)").Click();
-        view.WaitForAssertion(() => Assert.NotEmpty(Queue.InQueueActions));
+        view.Eventually(() => Assert.NotEmpty(Queue.InQueueActions));
 
         var table = Render<UserActionQueueTable>(p => p.Add(x => x.AccessType, access).Add(x => x.ControllerName, controller)
             .AddCascadingValue("SbeEditState", EditState("Products", key)));
@@ -75,9 +81,12 @@ public class ActionQueueTests : SampleContext
         await actions.RunUserAction(Solution, Solution.UserActions.Single(a => a.ActionId == "product-export"), data, Guid.Empty);
         Assert.Empty(events);
 
-        Task run = null;
-        await ActionHandlerScopeRegistry.RunUserAction(Queue, restock, data, solutionId, "Products", "Product",
-            () => (run = actions.RunUserAction(Solution, restock, data, Guid.Empty)).ContinueWith(_ => { }));
+        Task<Silver.Core.SilverActionResult>? run = null;
+        await ActionHandlerScopeRegistry.RunUserAction(Queue, restock, data, solutionId, "Products", "Product", () =>
+        {
+            run = actions.RunUserAction(Solution, restock, data, Guid.Empty);
+            return Task.CompletedTask;
+        });
         var handler = Assert.Single(Queue.InQueueActions["demo"]);
         Assert.Same(restock, handler.UserAction);
         Assert.Equal(["started product-restock"], events);
@@ -89,10 +98,25 @@ public class ActionQueueTests : SampleContext
 
         await Queue.CancelAction(handler);
 
-        Assert.Equal(Results.Cancelled, (await (Task<Silver.Core.SilverActionResult>)run).Result);
+        Assert.Equal(Results.Cancelled, (await run!).Result);
         Assert.Equal(3, Controllers.Stored("Products", "1", "Quantity"));
         Assert.Equal(["started product-restock", "completed product-restock"], events);
         Assert.Empty(Queue.InQueueActions);
         Assert.False(ActionHandlerScopeRegistry.IsInScope(handler, solutionId, "Products", "Product"));
+    }
+
+    [Fact]
+    public async Task LeavingTheRecordCancelsItsSingleUserRun()
+    {
+        var view = RenderView(EditState("Products", "1"));
+        view.Button("Restock (slow)").Click();
+        view.Eventually(() => Assert.NotEmpty(Queue.InQueueActions));
+
+        var dispose = Task.Run(DisposeComponentsAsync);
+
+        wedged = dispose != await Task.WhenAny(dispose, Task.Delay(1000));
+        Assert.False(wedged, "disposing the button blocked its renderer");
+        for (var i = 0; i < 50 && Queue.InQueueActions.Count > 0; i++) await Task.Delay(20);
+        Assert.Empty(Queue.InQueueActions);
     }
 }

@@ -6,12 +6,29 @@ namespace Silver.Blazor.Tests;
 public class CopyActionTests : SampleContext
 {
     [Fact]
-    public void Explore()
+    public void MakeQuoteEditsTheTransformedQuoteInADialogAndSavingInsertsIt()
     {
         var view = RenderView(EditState("Products", "1"));
-        view.WaitForAssertion(() => view.Find("button.copy-action"));
-        view.Find("button.copy-action").Click();
-        try { view.WaitForAssertion(() => view.Find(".sf-dialog"), TimeSpan.FromSeconds(1)); } catch (Exception e) { Console.WriteLine(e.Message); }
-        File.WriteAllText("/tmp/explore/copy.html", view.Markup);
+
+        view.Button("Make quote").Click();
+        view.Eventually(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent));
+        var fields = view.FindAll(".sf-dialog .sbep-container").ToDictionary(f => f.QuerySelector(".label-inner .label").TextContent.Trim());
+        Assert.Equal(["Product", "Price", "Note"], fields.Keys);
+        Assert.Null(fields["Product"].QuerySelector("input"));
+        Assert.Equal("Claw hammer", fields["Product"].QuerySelector(".value").TextContent.Trim());
+        Assert.Equal("4.5", fields["Price"].QuerySelector("input").GetAttribute("value"));
+        Assert.NotNull(fields["Price"].QuerySelector("span.required"));
+        Assert.Null(fields["Note"].QuerySelector("span.required"));
+
+        fields["Price"].QuerySelector("input").Change("");
+        view.Button("Save").Click();
+        Assert.Equal("Price is Required!", view.Find(".sf-dialog .invalid-feedback").TextContent);
+        Assert.DoesNotContain(view.FindAll("button"), b => b.TextContent == "Add");
+        view.Find(".sf-dialog input[type=number]").Change("4.2");
+        view.Button("Save").Click();
+        view.Button("Add").Click();
+
+        view.Eventually(() => Assert.Empty(view.FindAll(".sf-dialog")));
+        Assert.Equal(["Claw hammer 4.5", "Claw hammer 4.2"], Controllers.Stored("Quotes", q => $"{q.DisplayText} {q.Property("Price")!.Value}"));
     }
 }

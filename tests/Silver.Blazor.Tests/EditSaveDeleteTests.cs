@@ -4,6 +4,7 @@ using Silver.BusinessEntities;
 using Silver.Blazor.ExtendedServices;
 using Silver.Models;
 using Xunit;
+using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -35,8 +36,8 @@ public class EditSaveDeleteTests : SampleContext
         view.ClickButton(".action-buttons", "Save");
         view.ClickButton(".sf-dialog-footer", answer);
 
-        view.WaitForAssertion(() => Assert.Equal("saved", Assert.Single(completions)));
-        var stored = Products().Single(x => x.EntityIdentifier == state.Sbe.Data.EntityIdentifier);
+        view.WaitForAssertion(() => Assert.Equal("saved", Assert.Single(completions)), Patience);
+        var stored = Controllers.GetSbeAsync(Controllers.GetController("Products"), state.Sbe.Data.EntityIdentifier).Result.Data;
         Assert.Equal(["Bow saw", status, changes], new[] { "Name", "Status", "ChangeCount" }.Select(x => Text(stored, x)));
         Assert.False(state.EditMode);
         Assert.Empty(view.Find(".BeViewForm-container").QuerySelectorAll("input"));
@@ -50,7 +51,7 @@ public class EditSaveDeleteTests : SampleContext
         view.Enter("Name", "");
         view.ClickButton(".action-buttons", "Save");
 
-        view.WaitForAssertion(() => Assert.Equal("Name is Required!", view.Field("Name").QuerySelector(".invalid-feedback")?.TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Name is Required!", view.Field("Name").QuerySelector(".invalid-feedback")?.TextContent), Patience);
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
         Assert.Equal("Claw hammer", Text(Products()[0], "Name"));
     }
@@ -65,7 +66,7 @@ public class EditSaveDeleteTests : SampleContext
         view.ClickButton(".action-buttons", "Delete");
         view.ClickButton(".sf-dialog-footer", answer);
 
-        view.WaitForAssertion(() => Assert.Single(completions));
+        view.WaitForAssertion(() => Assert.Single(completions), Patience);
         Assert.Equal(keys, string.Join(",", Products().Select(x => x.EntityIdentifier)));
         Assert.Equal(status, Text(state.Sbe.Data, "Status"));
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
@@ -80,7 +81,7 @@ public class EditSaveDeleteTests : SampleContext
         view.Enter("Note", "Unsaved");
         view.ClickButton(".action-buttons", "Cancel");
 
-        view.WaitForAssertion(() => Assert.Single(completions));
+        view.WaitForAssertion(() => Assert.Single(completions), Patience);
         Assert.False(state.EditMode);
         Assert.Equal("", Text(Products()[0], "Note"));
     }
@@ -96,7 +97,7 @@ public class EditSaveDeleteTests : SampleContext
         view.Enter("Note", "Kept");
         view.ClickButton(".action-buttons", button);
 
-        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode));
+        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode), Patience);
         Assert.True(state.EditMode);
         Assert.Null(state.Sbe.Data.KeyProperty.Value);
         Assert.Equal([name, note], new[] { "Name", "Note" }.Select(x => view.Field(x).QuerySelector("input")!.GetAttribute("value") ?? ""));
@@ -105,7 +106,7 @@ public class EditSaveDeleteTests : SampleContext
         view.Enter("Name", "Second");
         view.ClickButton(".action-buttons", "Save");
         view.ClickButton(".sf-dialog-footer", "Add");
-        view.WaitForAssertion(() => Assert.Equal(3, Products().Count));
+        view.WaitForAssertion(() => Assert.Equal(3, Products().Count), Patience);
         Assert.Equal(note, Text(Products()[2], "Note"));
     }
 
@@ -120,7 +121,7 @@ public class EditSaveDeleteTests : SampleContext
         view.Enter("Unit price", price);
         view.Enter("Quantity", quantity);
 
-        view.WaitForAssertion(() => Assert.Equal(total, state.Sbe.Data.Property("Total")!.Value));
+        view.WaitForAssertion(() => Assert.Equal(total, state.Sbe.Data.Property("Total")!.Value), Patience);
     }
 
     [Fact]
@@ -130,10 +131,10 @@ public class EditSaveDeleteTests : SampleContext
         var view = RenderView(state);
         view.ClickButton(".action-buttons", "Edit");
         view.ClickButton(".action-buttons", "Save and new");
-        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode));
+        view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode), Patience);
         view.Enter("Unit price", "2");
         view.Enter("Quantity", "4");
 
-        view.WaitForAssertion(() => Assert.Equal(8.0, state.Sbe.Data.Property("Total")!.Value));
+        view.WaitForAssertion(() => Assert.Equal(8.0, state.Sbe.Data.Property("Total")!.Value), Patience);
     }
 }

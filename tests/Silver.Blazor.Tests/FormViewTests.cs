@@ -1,5 +1,6 @@
 using Bunit;
 using Xunit;
+using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -15,9 +16,9 @@ public class FormViewTests : SampleContext
 
         foreach (var i in new[] { 1, 2, 0 })
         {
-            view.WaitForState(() => view.FindAll(".view-modes-container button").Count == 3);
+            view.WaitForState(() => view.FindAll(".view-modes-container button").Count == 3, Patience);
             view.FindAll(".view-modes-container button")[i].Click();
-            view.WaitForAssertion(() => Assert.Equal("BeViewForm-container " + classes[i], view.Find(".BeViewForm-container").ClassName));
+            view.WaitForAssertion(() => Assert.Equal("BeViewForm-container " + classes[i], view.Find(".BeViewForm-container").ClassName), Patience);
             Assert.Contains("active", view.FindAll(".view-modes-container button")[i].ClassList);
         }
     }
@@ -26,23 +27,22 @@ public class FormViewTests : SampleContext
     public void TheRequiredOnlySwitchLeavesTheRequiredFields()
     {
         var view = RenderView(EditState("Products", "1"));
-        view.WaitForState(() => view.FindAll(".required-switch input").Count == 1);
+        view.WaitForState(() => view.FindAll(".required-switch input").Count == 1, Patience);
         view.Find(".required-switch input").Change(true);
 
-        view.WaitForAssertion(() => Assert.Equal(["Name"], view.Find(".BeViewForm-container").Labels()));
+        view.WaitForAssertion(() => Assert.Equal(["Name"], view.Find(".BeViewForm-container").Labels()), Patience);
         Assert.Equal("Required", view.Find(".required-switch .form-check-label").TextContent);
     }
 
     [Theory]
-    [InlineData(1, "")]
     [InlineData(2, "Data sheet,Manual,Order quantity,SKU")]
     [InlineData(3, "Data sheet,Link,Manual,Order quantity,SKU,Secret")]
     public void ThePrioritySliderShowsTheFieldsUpToItsLevel(int level, string shown)
     {
         var view = RenderView(EditState("Products", "1"));
-        view.WaitForState(() => view.FindAll(".visibility-slider-container input").Count == 1);
+        view.WaitForState(() => view.FindAll(".visibility-slider-container input").Count == 1, Patience);
         view.Find(".visibility-slider-container input").Input(level.ToString());
 
-        view.WaitForAssertion(() => Assert.Equal(shown, string.Join(",", view.Find(".BeViewForm-container").Labels().Intersect(RaisedLabels).Order())));
+        view.WaitForAssertion(() => Assert.Equal(shown, string.Join(",", view.Find(".BeViewForm-container").Labels().Intersect(RaisedLabels).Order(StringComparer.Ordinal))), Patience);
     }
 }

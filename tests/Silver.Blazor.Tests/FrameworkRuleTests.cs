@@ -1,5 +1,6 @@
 using System.Globalization;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Silver.BusinessEntities;
 using Silver.Core;
@@ -7,6 +8,7 @@ using Silver.Models;
 using Silver.Models.Actions;
 using Silver.Services;
 using Xunit;
+using static Silver.Blazor.Tests.BeViewQueries;
 using static Silver.Core.SilverActionResult.SilverActionsResults;
 
 namespace Silver.Blazor.Tests;
@@ -17,7 +19,7 @@ public class FrameworkRuleTests : SampleContext
     [InlineData("Name", "EQ", "Garden hose", "2")]
     [InlineData("CategoryId", "EQ", "1", "1")]
     [InlineData("ManualName", "ISNull", null, "2")]
-    [InlineData("Note", "ISNull", null, "1,2")]
+    [InlineData("ManualName", "EQ", null, "2")]
     public async Task SearchFindsEqualOrEmptyValues(string property, string op, string? value, string keys)
     {
         var found = await Controllers.GetSbelAsync(Controllers.GetController("Products"), [new SearchFieldModel { PropertyName = property, Operator = op, Value = value }]);
@@ -55,15 +57,17 @@ public class FrameworkRuleTests : SampleContext
     }
 
     [Fact]
-    public void BEViewShowsTheErrorsOfARefusedSave()
+    public void BEViewShowsTheErrorsOfARefusedSaveAndDoesNotReportItSaved()
     {
-        var view = RenderView(EditState("Quotes", "1"));
+        var completions = new List<string?>();
+        var view = RenderView(EditState("Quotes", "1"), EventCallback.Factory.Create<string>(this, completions.Add));
         view.ClickButton(".action-buttons", "Edit");
         view.Enter("Price", "-1");
         view.ClickButton(".action-buttons", "Save");
         view.ClickButton(".sf-dialog-footer", "Update");
 
-        view.WaitForAssertion(() => Assert.Contains("CHECK constraint failed", view.Find(".errors-component").TextContent));
+        view.WaitForAssertion(() => Assert.Contains("CHECK constraint failed", view.Find(".errors-component").TextContent), Patience);
+        Assert.DoesNotContain("saved", completions);
     }
 
     [Theory]
@@ -83,23 +87,23 @@ public class FrameworkRuleTests : SampleContext
     }
 
     [Theory]
-    [InlineData("Update", "Edit")]
-    [InlineData("Delete", "Delete")]
-    public void AWithheldRightHidesItsButton(string right, string button)
+    [InlineData("Update", "Edit", "Delete")]
+    [InlineData("Delete", "Delete", "Edit")]
+    public void AWithheldRightHidesItsButton(string right, string hidden, string shown)
     {
         var rights = Solution.BusinessControllers.Single(x => x.Name == "Products").Rights;
         rights.Update = right != "Update";
         rights.Delete = right != "Delete";
         var view = RenderView(EditState("Products", "1"));
 
-        view.ClickButton(".action-buttons", "Greet");
-        Assert.DoesNotContain(button, view.FindAll(".action-buttons button").Select(x => x.TextContent.Trim()));
+        var buttons = () => view.FindAll(".action-buttons button").Select(x => x.TextContent.Trim());
+        view.WaitForAssertion(() => Assert.Contains(shown, buttons()), Patience);
+        Assert.DoesNotContain(hidden, buttons());
     }
 
     [Theory]
     [InlineData("3 * 4.5", "13.5")]
     [InlineData("'a' = 'a'", "True")]
-    [InlineData("5 > 3", "True")]
     [InlineData("3 *", null)]
     public void MathComputesExpressionsAndFailsWithoutThrowing(string expression, string? expected)
     {

@@ -1,10 +1,14 @@
 using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Logging;
 using Silver.Blazor.Components.BusinessEntity.Property;
 using Silver.Blazor.ExtendedServices;
 using Silver.BusinessEntities;
+using Stubs.FileServer;
 using Xunit;
 
 namespace Silver.Blazor.Tests;
@@ -42,23 +46,26 @@ public class InputTests : SampleContext
         view.WaitForAssertion(() => Assert.False(state.EditMode));
     }
 
-    [Fact]
-    public void LookupSearchesSelectsAndReloadsTheDependentLookup()
+    [Theory]
+    [InlineData("gar", "Garden", 2, null, new[] { "Hoses", "Seeds" })]
+    [InlineData("too", "Tools", 1, 1, new[] { "Hammers", "Saws" })]
+    public void LookupSearchesSelectsAndReloadsTheDependentLookup(string search, string category, int key, int? subCategory, string[] subCategories)
     {
         Edit();
+        string[] Rows() => view.FindAll(".lookup-table tbody tr").Select(x => x.TextContent).ToArray();
         Field("Category").QuerySelector(".lookup-open").Click();
-        view.WaitForAssertion(() => Assert.Equal(["Tools", "Garden"], view.FindAll(".lookup-table tbody tr").Select(x => x.TextContent)));
-        view.Find(".lookup-search").Input("gar");
-        view.WaitForAssertion(() => Assert.Equal(["Garden"], view.FindAll(".lookup-table tbody tr").Select(x => x.TextContent)));
+        view.WaitForAssertion(() => Assert.Equal(["Tools", "Garden"], Rows()));
+        view.Find(".lookup-search").Input(search);
+        view.WaitForAssertion(() => Assert.Equal([category], Rows()));
 
         view.Find(".lookup-table tbody tr").Click();
 
-        view.WaitForAssertion(() => Assert.Equal("Garden", Field("Category").QuerySelector("input").GetAttribute("value")));
-        Assert.Equal(2, Data.Property("CategoryId").Value);
-        Assert.Null(Data.Property("SubCategoryId").Value);
-        Assert.Null(Data.Property("SubCategoryId").LookUpValue);
+        view.WaitForAssertion(() => Assert.Equal(category, Field("Category").QuerySelector("input").GetAttribute("value")));
+        Assert.Equal(key, Data.Property("CategoryId").Value);
+        Assert.Equal(subCategory, Data.Property("SubCategoryId").Value);
+        Assert.Equal(subCategory == null ? null : "Hammers", Data.Property("SubCategoryId").LookUpValue);
         Field("Sub category").QuerySelector(".lookup-open").Click();
-        view.WaitForAssertion(() => Assert.Equal(["Hoses", "Seeds"], view.FindAll(".lookup-table tbody tr").Select(x => x.TextContent)));
+        view.WaitForAssertion(() => Assert.Equal(subCategories, Rows()));
     }
 
     [Fact]
@@ -78,6 +85,28 @@ public class InputTests : SampleContext
     }
 
     [Fact]
+    public async Task FileUploadToTheFileServerStoresTheReturnedKeyAndName()
+    {
+        var server = WebApplication.CreateSlimBuilder();
+        server.WebHost.UseUrls("http://127.0.0.1:0");
+        server.Logging.ClearProviders();
+        await using var app = server.Build();
+        var files = Directory.CreateTempSubdirectory("silver-files").FullName;
+        app.MapFileServerStandIn("/fileserver", files);
+        await app.StartAsync();
+        Edit(s => s.Sbe.Data.Property("SheetName").Mapping.FileServerEndpoint = app.Urls.Single() + "/fileserver");
+
+        FileField("SheetName").FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Sheet", "sheet.txt"));
+
+        view.WaitForAssertion(() => Assert.Equal("sheet.txt", Data.Property("SheetName").Value), TimeSpan.FromSeconds(5));
+        Assert.False(FileField("SheetName").Instance.Uploading);
+        var key = Data.Property("SheetKey").Value;
+        Save();
+        Assert.Equal(("sheet.txt", key), (Stored().Property("SheetName").Value, Stored().Property("SheetKey").Value));
+        Directory.Delete(files, true);
+    }
+
+    [Fact]
     public void RangeInputsStoreTheirStartAndEndProperties()
     {
         Edit();
@@ -86,13 +115,15 @@ public class InputTests : SampleContext
         Field("Order quantity").QuerySelector(".range-start").Change("7");
         Field("Order quantity").QuerySelector(".range-end").Change("20");
         view.WaitForAssertion(() => Assert.Equal("7 – 20", Field("Order quantity").QuerySelector(".range-text").TextContent));
+        Field("Order quantity").QuerySelector(".range-start").Change("30");
+        view.WaitForAssertion(() => Assert.Equal("20 – 20", Field("Order quantity").QuerySelector(".range-text").TextContent));
 
         Save();
 
         var stored = Stored();
         Assert.Equal(new DateTime(2026, 3, 1), stored.Property("AvailableFrom").Value);
         Assert.Equal(new DateTime(2026, 4, 30), stored.Property("AvailableTo").Value);
-        Assert.Equal((7, 20), (stored.Property("MinQty").Value, stored.Property("MaxQty").Value));
+        Assert.Equal((20, 20), (stored.Property("MinQty").Value, stored.Property("MaxQty").Value));
     }
 
     [Theory]
@@ -106,8 +137,11 @@ public class InputTests : SampleContext
 
         view.FindComponent<ThumbnailInput>().FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(bytes, "photo.png"));
 
-        view.WaitForAssertion(() => Assert.Equal(!image, Field("Photo").TextContent.Contains("Photo is not a valid image")));
-        Assert.Equal(image ? bytes : old, Data.Property("Photo").Value);
+        view.WaitForAssertion(() =>
+        {
+            Assert.Equal(image ? bytes : old, Data.Property("Photo").Value);
+            Assert.Equal(!image, Field("Photo").TextContent.Contains("Photo is not a valid image"));
+        });
     }
 
     [Fact]

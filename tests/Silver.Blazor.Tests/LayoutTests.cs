@@ -32,11 +32,15 @@ public class LayoutTests : SampleContext
         var view = RenderView(EditState("ProductOverview", "1"));
         string[] Rows(string tile) => Texts(Tile(view, tile).QuerySelectorAll(".sub-controller-table tbody td:nth-child(2)"));
 
-        view.WaitForAssertion(() => Assert.Equal(["Reviews", "Orders"], Texts(Tile(view, "Stack").QuerySelectorAll(".sub-controller-title"))));
-        Assert.Equal(["5", "4", "Ada"], Rows("Stack"));
+        view.WaitForAssertion(() =>
+        {
+            Assert.Equal(["5", "4", "Ada"], Rows("Stack"));
+            Assert.Equal(["5", "4"], Rows("Extended"));
+            Assert.Equal(["Ada"], Rows("Tabs"));
+        });
+        Assert.Equal(["Reviews", "Orders"], Texts(Tile(view, "Stack").QuerySelectorAll(".sub-controller-title")));
         Tile(view, "Stack").QuerySelector(".sub-controller-search").Input("grip");
         view.WaitForAssertion(() => Assert.Equal(["4", "Ada"], Rows("Stack")));
-        Assert.Equal(["5", "4"], Rows("Extended"));
 
         Assert.Equal(["Reviews", "Orders"], Texts(Tile(view, "Accordion").QuerySelectorAll(".accordion-button")));
         Assert.Empty(Rows("Accordion"));
@@ -44,7 +48,6 @@ public class LayoutTests : SampleContext
         view.WaitForAssertion(() => Assert.Equal(["Ada"], Rows("Accordion")));
 
         Assert.Equal(["Orders", "Reviews"], Texts(Tile(view, "Tabs").QuerySelectorAll(".header-left .nav-link")));
-        Assert.Equal(["Ada"], Rows("Tabs"));
         Tile(view, "Tabs").QuerySelectorAll(".nav-link")[1].Click();
         view.WaitForAssertion(() => Assert.Equal(["5", "4"], Rows("Tabs")));
     }
@@ -101,20 +104,22 @@ public class LayoutTests : SampleContext
         var buttons = view.FindAll(".action-buttons button").Where(x => x.TextContent == "Recalculate").ToList();
         Assert.Equal(shown ? 1 : 0, buttons.Count);
         buttons.ForEach(x => x.Click());
-        Assert.Equal(shown ? ["Recalculate"] : [], clicked);
+        view.WaitForAssertion(() => Assert.Equal(shown ? ["Recalculate"] : [], clicked));
     }
 
-    [Theory]
-    [InlineData(1, 0)]
-    [InlineData(2, 2)]
-    public void ImageViewerShowsTheFirstImageAndThumbnailsOfTwoOrMore(int images, int thumbnails)
+    [Fact]
+    public void ImageViewerShowsTheFirstImageAndThumbnailsOnlyForTwoOrMore()
     {
         var bc = Controllers.GetController("Products");
-        var photos = new[] { "1", "2" }.Take(images).Select(k => Controllers.GetSbeAsync(bc, k).Result.Data.Property("Photo")!).ToList();
+        var photos = new[] { "1", "2" }.Select(k => Controllers.GetSbeAsync(bc, k).Result.Data.Property("Photo")!).ToList();
+        var first = Convert.ToBase64String((byte[])photos[0].Value);
+
+        var view = RenderView(EditState("Products", "1"));
+        Assert.EndsWith(first, view.Find(".BeViewForm-container .main-photo-container img").GetAttribute("src"));
+        Assert.Empty(view.FindAll(".sub-photo-container"));
 
         var viewer = Render<BeViewImageViewer>(p => p.Add(x => x.ImageBeps, photos));
-
-        Assert.EndsWith(Convert.ToBase64String((byte[])photos[0].Value), viewer.Find(".main-photo-container img").GetAttribute("src"));
-        Assert.Equal(thumbnails, viewer.FindAll(".sub-photo-container img").Count);
+        Assert.EndsWith(first, viewer.Find(".main-photo-container img").GetAttribute("src"));
+        Assert.Equal(photos.Select(x => Convert.ToBase64String((byte[])x.Value)), viewer.FindAll(".sub-photo-container img").Select(x => x.GetAttribute("src").Split(',')[1]));
     }
 }

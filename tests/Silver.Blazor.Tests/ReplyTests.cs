@@ -47,7 +47,7 @@ public class ReplyTests : SampleContext
 
         view.WaitForAssertion(() => Assert.Equal([1, null, "Bo", "Is it heavy?"], Row(Stored()[^1])));
         view.WaitForAssertion(() => Assert.Equal(2, Items().Count));
-        Assert.Contains("Is it heavy?", Items()[1].TextContent);
+        Assert.Equal("Bo: Is it heavy?", Items()[1].QuerySelector(".reply-card")?.TextContent);
         Assert.All(view.FindAll(".reply-form input"), x => Assert.Equal("", x.GetAttribute("value")));
     }
 

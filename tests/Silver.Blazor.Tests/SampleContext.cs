@@ -23,6 +23,9 @@ public abstract class SampleContext : BunitContext
     protected readonly IControllerService Controllers;
     private readonly string folder;
 
+    // Renders wait on the thread pool while background loads (replies, tiles) hold threads of it.
+    static SampleContext() => ThreadPool.SetMinThreads(64, 64);
+
     protected SampleContext()
     {
         folder = Directory.CreateTempSubdirectory("silver-tests").FullName;
@@ -73,6 +76,13 @@ public abstract class SampleContext : BunitContext
     {
         base.Dispose(disposing);
         SqliteConnection.ClearAllPools();
-        Directory.Delete(folder, true);
+        try
+        {
+            Directory.Delete(folder, true);
+        }
+        catch (IOException)
+        {
+            // A component's background load (ReplyView, grid tiles) may still open the database.
+        }
     }
 }

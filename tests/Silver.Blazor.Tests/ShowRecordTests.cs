@@ -2,6 +2,7 @@ using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
 using Xunit;
+using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -13,14 +14,14 @@ public class ShowRecordTests : SampleContext
         Solution.BusinessEntities.Single(x => x.Name == "Product").Data.Properties.Single(x => x.PropertyName == "Name").OrdinalPosition = 9;
         var view = RenderView(EditState("Products", "1"));
 
-        view.WaitForAssertion(() => Assert.Equal(["Product", "Claw hammer"], view.FindAll(".beview-control-bar h3").Select(x => x.TextContent)));
+        view.WaitForAssertion(() => Assert.Equal(["Product", "Claw hammer"], view.FindAll(".beview-control-bar h3").Select(x => x.TextContent)), Patience);
         var buttons = view.FindAll(".action-buttons button").Select(x => x.TextContent.Trim()).ToList();
         Assert.All(new[] { "Edit", "Delete", "Greet", "Make quote", "Recalculate" }, x => Assert.Contains(x, buttons));
         var headers = view.Find(".BeViewForm-container").QuerySelectorAll(".beview-form-header");
         Assert.Equal(["Availability", "Classification", "General", "Media", "Stock"], headers.Select(x => x.TextContent));
         Assert.Equal(["Description", "Active", "In stock", "Name"], headers[2].NextElementSibling!.Labels());
         Assert.Contains("required", view.Field("Name").QuerySelector(".label .label")!.ClassList);
-        Assert.Equal(["Tools", "Hammers"], new[] { "Category", "Sub category" }.Select(x => view.Value(x)));
+        Assert.Equal(["Claw hammer", "Tools", "Hammers"], new[] { "Name", "Category", "Sub category" }.Select(x => view.Value(x)));
         Assert.NotNull(view.Field("Active").QuerySelector("i.fa-check.text-success"));
         Assert.NotNull(view.Field("In stock").QuerySelector("i.fa-check-square"));
         Assert.Equal("steel", view.Field("Description").QuerySelector(".markup-wrapper b")?.TextContent);
@@ -32,8 +33,9 @@ public class ShowRecordTests : SampleContext
         Assert.Equal("HAM-001", view.Field("SKU").QuerySelector(".sf-barcode .code-text")?.TextContent);
         Assert.Equal("https://example.org/hammer", view.Field("Link").QuerySelector(".sf-qrcode .code-text")?.TextContent);
         Assert.StartsWith("manual.txt", view.Value("Manual"));
+        Assert.Equal("Hammer manual", view.Field("Manual").QuerySelector(".data-preview-text")?.TextContent);
         view.Field("Manual").QuerySelector("button")!.Click();
-        Assert.Equal("manual.txt", JSInterop.VerifyInvoke("silverBlazor.downloadFileFromByteArray").Arguments[0]);
+        view.WaitForAssertion(() => Assert.Equal("manual.txt", JSInterop.VerifyInvoke("silverBlazor.downloadFileFromByteArray").Arguments[0]), Patience);
     }
 
     [Theory]
@@ -51,6 +53,9 @@ public class ShowRecordTests : SampleContext
 /// <summary>Finds the fields and buttons of a rendered BEView by their visible text.</summary>
 internal static class BeViewQueries
 {
+    /// <summary>How long a test waits for the renderer; generous, as parallel tests can starve the thread pool.</summary>
+    public static readonly TimeSpan Patience = TimeSpan.FromSeconds(5);
+
     public static IElement Field(this IRenderedComponent<ContainerFragment> view, string label)
         => view.Wait(() => view.FindAll(".sbep-container").FirstOrDefault(x => x.QuerySelector(".label .label")?.TextContent.Trim() == label));
 
@@ -69,7 +74,7 @@ internal static class BeViewQueries
     private static IElement Wait(this IRenderedComponent<ContainerFragment> view, Func<IElement?> find)
     {
         IElement? found = null;
-        view.WaitForState(() => (found = find()) != null);
+        view.WaitForState(() => (found = find()) != null, Patience);
         return found!;
     }
 }

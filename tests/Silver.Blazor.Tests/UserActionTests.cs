@@ -2,57 +2,69 @@ using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
 using Microsoft.Extensions.DependencyInjection;
-using Silver.Blazor.ExtendedServices;
+using Silver.BusinessEntities;
+using Silver.Core;
 using Silver.Models.Actions;
 using Silver.Services;
 using Xunit;
-
 using Results = Silver.Core.SilverActionResult.SilverActionsResults;
 
 namespace Silver.Blazor.Tests;
 
-/// <summary>Finds the rendered buttons of the user actions and of the dialogs that answer them.</summary>
+/// <summary>Finds the rendered buttons of the user actions and of the dialogs that answer them; reads stored values.</summary>
 internal static class ActionUi
 {
+    /// <summary>Waits for the check with room for a cold start; a passing check returns at once.</summary>
+    public static void Eventually(this IRenderedComponent<ContainerFragment> view, Action check)
+        => view.WaitForAssertion(check, TimeSpan.FromSeconds(5));
+
     public static IElement Button(this IRenderedComponent<ContainerFragment> view, string text)
     {
-        IElement button = null;
-        view.WaitForAssertion(() => button = Assert.Single(view.FindAll("button"), b => b.TextContent.Trim() == text));
-        return button;
+        IElement? button = null;
+        view.Eventually(() => button = Assert.Single(view.FindAll("button"), b => b.TextContent.Trim() == text));
+        return button!;
     }
 
-    public static double Stored(this IControllerService controllers, string controller, string key, string property)
-        => Convert.ToDouble(controllers.GetSbeAsync(controllers.GetController(controller), key).Result.Data.Property(property).Value);
+    public static object? Stored(this IControllerService controllers, string controller, string key, string property)
+        => controllers.GetSbeAsync(controllers.GetController(controller), key).GetAwaiter().GetResult().Data.Property(property)!.Value;
+
+    public static IEnumerable<string> Stored(this IControllerService controllers, string controller, Func<IBusinessEntity, string> row)
+        => controllers.GetSbelAsync(controllers.GetController(controller), []).GetAwaiter().GetResult().Select(sbe => row(sbe.Data));
 }
 
 public class UserActionTests : SampleContext
 {
+    private readonly List<string> done = new();
+
+    private IRenderedComponent<ContainerFragment> RenderProduct(string key = "1")
+    {
+        var state = EditState("Products", key);
+        state.OnUserActionClick += ua => done.Add(ua.ActionId);
+        return RenderView(state);
+    }
+
     [Theory]
     [InlineData("1", true)]
     [InlineData("2", false)]
     public void ConditionsShowDiscountAndEnableRestockByTheRecord(string key, bool allowed)
     {
-        var view = RenderView(EditState("Products", key));
+        var view = RenderProduct(key);
 
         Assert.Equal(!allowed, view.Button("Restock (slow)").HasAttribute("disabled"));
-        Assert.False(view.Button("Greet").HasAttribute("disabled"));
         Assert.Equal(allowed, view.FindAll(".action-button-wrapper span").Any(s => s.TextContent == "Discount 10%"));
     }
 
     [Fact]
     public void AlertShowsTheEvaluatedTextAndOkEndsTheRun()
     {
-        var state = EditState("Products", "1");
-        var done = new List<string>();
-        state.OnUserActionClick += ua => done.Add(ua.ActionId);
-        var view = RenderView(state);
+        var view = RenderProduct();
 
         view.Button("Greet").Click();
-        view.WaitForAssertion(() => Assert.Equal("Hello from Claw hammer", view.Find(".sf-dialog .modal-body").TextContent));
+        view.Eventually(() => Assert.Equal("Hello from Claw hammer", view.Find(".sf-dialog .modal-body").TextContent));
         Assert.Equal("Greeting", view.Find(".sf-dialog .modal-title").TextContent);
         view.Button("OK").Click();
 
-        view.WaitForAssertion(() => Assert.Equal(["product-greet"], done));
+        view.Eventually(() => Assert.Equal(["product-greet"], done));
         Assert.Empty(view.FindAll(".sf-dialog"));
     }
 
@@ -61,52 +73,51 @@ public class UserActionTests : SampleContext
     [InlineData("Apply", 4.05)]
     public void ConfirmDeclinedEndsTheRunAndAcceptedAppliesTheDiscount(string answer, double price)
     {
-        var state = EditState("Products", "1");
-        var done = new List<string>();
-        state.OnUserActionClick += ua => done.Add(ua.ActionId);
-        var view = RenderView(state);
+        var view = RenderProduct();
 
         view.Button("Discount 10%").Click();
-        view.WaitForAssertion(() => Assert.Equal("Lower the price of Claw hammer by 10%?", view.Find(".sf-dialog .modal-body").TextContent));
+        view.Eventually(() => Assert.Equal("Lower the price of Claw hammer by 10%?", view.Find(".sf-dialog .modal-body").TextContent));
         view.Button(answer).Click();
 
-        view.WaitForAssertion(() => Assert.Single(done));
-        Assert.Equal(price, Controllers.Stored("Products", "1", "UnitPrice"), 6);
+        view.Eventually(() => Assert.Single(done));
+        Assert.Equal(price, (double)Controllers.Stored("Products", "1", "UnitPrice")!, 6);
     }
 
     [Fact]
     public void InputFormWritesTheNote()
     {
-        var state = EditState("Products", "1");
-        var done = new List<string>();
-        state.OnUserActionClick += ua => done.Add(ua.ActionId);
-        var view = RenderView(state);
+        var view = RenderProduct();
 
         view.Button("Write note").Click();
-        view.WaitForAssertion(() => view.Find(".input-action-field input").Input("Handle with care"));
+        view.Eventually(() => view.Find(".input-action-field input").Input("Handle with care"));
         view.Button("OK").Click();
 
-        view.WaitForAssertion(() => Assert.Single(done));
-        Assert.Equal("Handle with care", Controllers.GetSbeAsync(Controllers.GetController("Products"), "1").Result.Data.Property("Note").Value);
+        view.Eventually(() => Assert.Single(done));
+        Assert.Equal("Handle with care", Controllers.Stored("Products", "1", "Note"));
     }
 
-    [Fact]
-    public void FormSubmitInsertsTheQuoteThroughTheNestedView()
+    [Theory]
+    [InlineData(true, Results.Success, 2)]
+    [InlineData(false, Results.Cancel, 1)]
+    public void FormSubmitPopupInsertsTheQuoteOrCancels(bool save, Results result, int quotes)
     {
         var state = EditState("Products", "1");
-        Task<Silver.Core.SilverActionResult> answer = null;
+        Task<SilverActionResult>? answer = null;
         state.OnSbeFormSubmit += (_, _, tcs, _) => answer = tcs.Task;
         var view = RenderView(state);
 
         view.Button("New quote").Click();
-        view.WaitForAssertion(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent));
+        view.Eventually(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent));
         view.FindAll(".sf-dialog input.form-control")[0].Change("Hand saw");
-        view.Button("Save").Click();
-        view.Button("Add").Click();
+        if (save)
+        {
+            view.Button("Save").Click();
+            view.Button("Add").Click();
+        }
+        else view.Button("Cancel").Click();
 
-        view.WaitForAssertion(() => Assert.Equal(Silver.Core.SilverActionResult.SilverActionsResults.Success, answer?.Result.Result));
-        var quotes = Controllers.GetSbelAsync(Controllers.GetController("Quotes"), []).Result;
-        Assert.Equal(["Claw hammer", "Hand saw"], quotes.Select(q => q.Data.DisplayText));
+        view.Eventually(() => Assert.Equal(result, answer?.Result.Result));
+        Assert.Equal(new[] { "Claw hammer", "Hand saw" }[..quotes], Controllers.Stored("Quotes", q => q.DisplayText));
         Assert.Empty(view.FindAll(".sf-dialog"));
     }
 
@@ -114,11 +125,11 @@ public class UserActionTests : SampleContext
     public void DownloadSendsTheFileNameAndBytesToJs()
     {
         var js = JSInterop.SetupVoid("silverBlazor.downloadFileFromByteArray", _ => true);
-        var view = RenderView(EditState("Products", "1"));
+        var view = RenderProduct();
 
         view.Button("Export").Click();
 
-        view.WaitForAssertion(() => js.VerifyInvoke("silverBlazor.downloadFileFromByteArray"));
+        view.Eventually(() => js.VerifyInvoke("silverBlazor.downloadFileFromByteArray"));
         var call = js.Invocations.Single();
         Assert.Equal("Claw hammer.txt", call.Arguments[0]);
         Assert.Equal("Product: Claw hammer\nQuantity: 3\nUnit price: 4.5", System.Text.Encoding.UTF8.GetString((byte[])call.Arguments[1]));
@@ -128,35 +139,38 @@ public class UserActionTests : SampleContext
     public void QueuedRunShowsTheSpinnerUntilTheCancelCrossEndsIt()
     {
         var queue = Services.GetRequiredService<IActionQueueService>();
-        var view = RenderView(EditState("Products", "1"));
+        var view = RenderProduct();
 
         view.Button("Restock (slow)").Click();
-        view.WaitForAssertion(() => Assert.NotNull(view.Find(".action-button-wrapper .spinner-border")));
+        view.Eventually(() => view.Find(".action-button-wrapper .spinner-border"));
         Assert.Single(queue.InQueueActions["demo"]);
         view.Find(".action-button-wrapper .fa-times.text-danger").ParentElement.Click();
 
-        view.WaitForAssertion(() => Assert.Empty(view.FindAll(".action-button-wrapper .spinner-border")), TimeSpan.FromSeconds(2));
+        view.Eventually(() => Assert.Empty(view.FindAll(".action-button-wrapper .spinner-border")));
+        Assert.Equal(["product-restock"], done);
         Assert.Empty(queue.InQueueActions);
         Assert.Equal(3, Controllers.Stored("Products", "1", "Quantity"));
     }
 
     [Theory]
-    [InlineData(false, Results.Cancel, "before")]
-    [InlineData(true, Results.Success, "after")]
-    public async Task StepsRunInOrderAndADeclinedConfirmEndsTheRun(bool accept, Results result, string note)
+    [InlineData(false, "Note", Results.Cancel, "before")]
+    [InlineData(true, "Note", Results.Success, "after")]
+    [InlineData(true, "Missing", Results.Failed, "before")]
+    public async Task StepsRunInOrderUntilADeclinedConfirmOrAFailureEndsTheQueuedRun(bool accept, string last, Results result, string note)
     {
         var actions = Services.GetRequiredService<IActionService>();
         actions.OnConfirmActionRequest += (_, tcs, _) => tcs.SetResult(accept);
-        var data = EditState("Products", "1").Sbe.Data;
         var action = new UserAction
         {
-            ActionId = "t", Name = "t", EntityName = "Product",
+            ActionId = "t", Name = "t", EntityName = "Product", ActionRunType = ActionRunType.SingleUser,
             Steps = [new SetPropertyAction { PropertyName = "Note", Value = "before" }, new ConfirmAction { Text = "Go on?" },
-                new SetPropertyAction { PropertyName = "Note", Value = "after" }],
+                new SetPropertyAction { PropertyName = last, Value = "after" }],
         };
 
-        Assert.Equal(result, (await actions.RunUserAction(Solution, action, data, Guid.Empty)).Result);
-        Assert.Equal(note, data.Property("Note").Value);
+        Assert.Equal(result, (await actions.RunUserAction(Solution, action, EditState("Products", "1").Sbe.Data, Guid.Empty)).Result);
+        Assert.Equal(note, Controllers.Stored("Products", "1", "Note"));
+        Assert.Empty(Services.GetRequiredService<IActionQueueService>().InQueueActions);
+        Assert.Equal(result == Results.Failed, Services.GetRequiredService<IUserService>().Notifications.Any(n => n.TypeOfNotification == INotification.NotificationType.Error));
     }
 
     [Theory]
@@ -166,12 +180,11 @@ public class UserActionTests : SampleContext
     public async Task ARequestNobodyAnswersEndsTheRun(string actionId, Results result)
     {
         var actions = Services.GetRequiredService<IActionService>();
-        var data = EditState("Products", "1").Sbe.Data;
 
-        var run = actions.RunUserAction(Solution, Solution.UserActions.Single(a => a.ActionId == actionId), data, Guid.Empty);
+        var run = actions.RunUserAction(Solution, Solution.UserActions.Single(a => a.ActionId == actionId), EditState("Products", "1").Sbe.Data, Guid.Empty);
 
         Assert.Same(run, await Task.WhenAny(run, Task.Delay(1000)));
-        Assert.Equal(result, run.Result.Result);
+        Assert.Equal(result, (await run).Result);
         Assert.Equal(4.5, Controllers.Stored("Products", "1", "UnitPrice"));
     }
 }

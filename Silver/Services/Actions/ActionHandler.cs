@@ -16,6 +16,13 @@ namespace Silver.Services
         public CancellationTokenSource Cancellation { get; set; }
         public bool IsCompleted { get; set; }
 
-        public Task CancelAsync() => Cancellation.CancelAsync();
+        /// <summary>
+        /// Cancels inline and returns a completed task, so a caller that blocks on it (a component's Dispose) cannot deadlock.
+        /// </summary>
+        public Task CancelAsync()
+        {
+            Cancellation.Cancel();
+            return Task.CompletedTask;
+        }
     }
 }

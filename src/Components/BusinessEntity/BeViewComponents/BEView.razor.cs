@@ -183,7 +183,8 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     private async Task SaveAndReturn()
     {
         await Save();
-        await OnCompelete.InvokeAsync(@"saved");
+        // A save that the store refused is not reported as saved; its errors stay in view.
+        if (errors is not { Count: > 0 }) await OnCompelete.InvokeAsync(@"saved");
 
     }
 

@@ -63,6 +63,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         /// </summary>
         protected override Task OnParametersSetAsync()
         {
+            navigationUrl = null;
             if (!DisableNavigationWrapper && !string.IsNullOrEmpty(BusinessEntityProperty.Mapping.Label.NavigationUrl))
             {
                 // Evaluate the URL template with the current BusinessEntity

@@ -6,7 +6,8 @@ using Silver.Blazor.ExtendedServices;
 namespace Silver.Blazor.Components.BusinessEntity.Property
 {
     /// <summary>
-    /// A start and an end slider over the property's range, writing into the property and its range end property.
+    /// A start and an end slider over the property's range, writing into the property and its range end property;
+    /// the start never passes the end.
     /// </summary>
     public partial class SilverSliderRange : SilverSolutionComponentBase, IDisposable
     {
@@ -50,6 +51,11 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             if (sbep == null || !double.TryParse(e.Value?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
             {
                 return;
+            }
+            var other = sbep == Sbep ? EndRangeSbep : Sbep;
+            if (other?.Value != null)
+            {
+                v = sbep == Sbep ? Math.Min(v, Position(other)) : Math.Max(v, Position(other));
             }
             object value = sbep.Mapping.DataType == "int" ? (object)(int)Math.Round(v) : v;
             SbeEditState.UpdateItem(sbep.BaseMappingBaseEntityPropertyName, value);

@@ -47,6 +47,9 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         {
             await controllerService.InsertSbeAsync(replyEditState.Sbe.Data);
             replyEditState.EditMode = false;
+            // The form's state was built before the replies' card was looked up; listed, it shows
+            // as the other replies do.
+            replyEditState.Card = Card;
             RepliesSbeEditStates.Add(replyEditState);
             replyEditState = null;
             await InitiateReplySbe();
