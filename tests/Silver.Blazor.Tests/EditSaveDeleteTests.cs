@@ -72,17 +72,20 @@ public class EditSaveDeleteTests : SampleContext
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
     }
 
-    [Fact]
-    public void CancelInEditModeWritesNothingAndCompletes()
+    [Theory]
+    [InlineData("Discard", "")]
+    [InlineData("Cancel", "Unsaved")]
+    public void CancelWithUnsavedEditsAsksToDiscardThemAndWritesNothing(string answer, string note)
     {
         var state = EditState("Products", "1");
         var view = RenderView(state, OnComplete);
         view.ClickButton(".action-buttons", "Edit");
         view.Enter("Note", "Unsaved");
         view.ClickButton(".action-buttons", "Cancel");
+        view.ClickButton(".sf-dialog-footer", answer);
 
         view.WaitForAssertion(() => Assert.Single(completions), Patience);
-        Assert.False(state.EditMode);
+        Assert.Equal(note, Text(state.Sbe.Data, "Note"));
         Assert.Equal("", Text(Products()[0], "Note"));
     }
 

@@ -114,9 +114,13 @@ public class UserActionTests : SampleContext
             view.Button("Save").Click();
             view.Button("Add").Click();
         }
-        else view.Button("Cancel").Click();
+        else
+        {
+            view.Button("Cancel").Click();
+            view.Button("Discard").Click();
+        }
 
-        view.Eventually(() => Assert.Equal(result, answer?.Result.Result));
+        view.Eventually(() => Assert.Equal<Results?>(result, answer is { IsCompleted: true } done ? done.Result.Result : null));
         Assert.Equal(new[] { "Claw hammer", "Hand saw" }[..quotes], Controllers.Stored("Quotes", q => q.DisplayText));
         Assert.Empty(view.FindAll(".sf-dialog"));
     }

@@ -135,11 +135,12 @@ public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
 
                 return true;
             // Dereferences SbeEditState.Sbe.Data without a null check, so BusinessEntity scope
-            // needs the cascading SbeEditState and a loaded entity. Matches by comparing the key
+            // needs the cascading SbeEditState and a loaded entity. Matches by the entity and the key
             // values as strings.
             case ActionHandlerAccessLevel.BusinessEntity:
                 return actionQueueService.InQueueActions.SelectMany(queueUser => queueUser.Value)
-                .Any(q => q.BusinessEntity != null && q.BusinessEntity.KeyProperty.ValueToString==SbeEditState.Sbe.Data.KeyProperty.ValueToString);
+                .Any(q => q.BusinessEntity != null && q.BusinessEntity.KeyProperty.ValueToString==SbeEditState.Sbe.Data.KeyProperty.ValueToString
+                    && q.BusinessEntity.Configuration.Name == SbeEditState.Sbe.Data.Configuration.Name);
 
 
             // With a ControllerName, matching is delegated to the scope registry using solution

@@ -182,10 +182,11 @@ public class UserActionQueueTable : SilverSolutionComponentBase, IDisposable
             case UserActionQueueList.ActionHandlerAccessLevel.All:
                 break;
             case UserActionQueueList.ActionHandlerAccessLevel.BusinessEntity:
-                // Handlers are matched to the open record by comparing key values as strings.
+                // Handlers are matched to the open record by its entity and its key value as a string.
                 // Handlers with no BusinessEntity are excluded. This path and the list path need
                 // the SbeEditState cascade, or they throw.
-                ahs = ahs.Where(q => q.BusinessEntity != null && q.BusinessEntity.KeyProperty.ValueToString == SbeEditState.Sbe.Data.KeyProperty.ValueToString).ToList();
+                ahs = ahs.Where(q => q.BusinessEntity != null && q.BusinessEntity.KeyProperty.ValueToString == SbeEditState.Sbe.Data.KeyProperty.ValueToString
+                    && q.BusinessEntity.Configuration.Name == SbeEditState.Sbe.Data.Configuration.Name).ToList();
                 break;
             case UserActionQueueList.ActionHandlerAccessLevel.BusinessEntityList:
                 // When a controller name is given, scope is decided by the registry, using

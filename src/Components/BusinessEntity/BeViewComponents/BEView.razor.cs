@@ -134,6 +134,17 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
 
     private async Task CancelEdit()
     {
+        // Unsaved changes are dropped only through the discard confirmation.
+        if (SbeEditState.EditMode && SbeEditState.SbeChanged)
+        {
+            confirmationMessage = "Do you want to discard your changes?";
+            confirmationTitle = "Discard changes";
+            confirmationOkMessage = "Discard";
+            confirmationType = ConfirmationType.Discard;
+            showConfirmation = true;
+            await InvokeAsync(StateHasChanged);
+            return;
+        }
         SbeEditState.EditMode = false;
         await OnCompelete.InvokeAsync();
     }
