@@ -13,15 +13,5 @@ public class SilverSolutionComponentBase : ComponentBase
 
     [Inject] private ILogger<SilverSolutionComponentBase> Logger { get; set; }
 
-    protected void ManageError(Exception e)
-    {
-        if (Logger != null)
-        {
-            Logger.LogError(e, "{Component}: {Message}", GetType().Name, e.Message);
-        }
-        else
-        {
-            Console.WriteLine($"{GetType().Name}: {e}");
-        }
-    }
+    protected void ManageError(Exception e) => Logger.LogError(e, "{Component}: {Message}", GetType().Name, e.Message);
 }
