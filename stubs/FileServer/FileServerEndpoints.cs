@@ -48,7 +48,8 @@ namespace Stubs.FileServer
                 var content = Path.Combine(directory, ContentFile);
                 if (!File.Exists(content)) return Results.NotFound();
                 var info = JsonSerializer.Deserialize<StoredFileInfo>(await File.ReadAllTextAsync(Path.Combine(directory, InfoFile)));
-                return Results.File(content, info.ContentType, string.IsNullOrEmpty(fileName) ? info.FileName : fileName);
+                // Without a file name the file is shown in place (a preview), with one it is downloaded.
+                return string.IsNullOrEmpty(fileName) ? Results.File(content, info.ContentType) : Results.File(content, info.ContentType, fileName);
             });
 
             return app;

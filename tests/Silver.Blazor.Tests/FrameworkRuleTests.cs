@@ -60,7 +60,8 @@ public class FrameworkRuleTests : SampleContext
     public void BEViewShowsTheErrorsOfARefusedSaveAndDoesNotReportItSaved()
     {
         var completions = new List<string?>();
-        var view = RenderView(EditState("Quotes", "1"), EventCallback.Factory.Create<string>(this, completions.Add));
+        var state = EditState("Quotes", "1");
+        var view = RenderView(state, EventCallback.Factory.Create<string>(this, completions.Add));
         view.ClickButton(".action-buttons", "Edit");
         view.Enter("Price", "-1");
         view.ClickButton(".action-buttons", "Save");
@@ -68,6 +69,7 @@ public class FrameworkRuleTests : SampleContext
 
         view.WaitForAssertion(() => Assert.Contains("CHECK constraint failed", view.Find(".errors-component").TextContent), Patience);
         Assert.DoesNotContain("saved", completions);
+        Assert.True(state.EditMode);
     }
 
     [Theory]

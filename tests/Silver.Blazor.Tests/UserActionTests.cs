@@ -1,3 +1,4 @@
+using static Silver.Blazor.Tests.BeViewQueries;
 using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
@@ -52,6 +53,20 @@ public class UserActionTests : SampleContext
 
         Assert.Equal(!allowed, view.Button("Restock (slow)").HasAttribute("disabled"));
         Assert.Equal(allowed, view.FindAll(".action-button-wrapper span").Any(s => s.TextContent == "Discount 10%"));
+    }
+
+    [Fact]
+    public void ConditionsAreCheckedAgainWhenTheRecordChanges()
+    {
+        var view = RenderProduct("2");
+        view.Eventually(() => Assert.True(view.Button("Restock (slow)").HasAttribute("disabled")));
+
+        view.Button("Edit").Click();
+        view.Enter("Quantity", "5");
+        view.Button("Save").Click();
+        view.Button("Update").Click();
+
+        view.Eventually(() => Assert.False(view.Button("Restock (slow)").HasAttribute("disabled")));
     }
 
     [Fact]

@@ -173,6 +173,8 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         {
             await controllerService.UpsertSbeAsync(SbeEditState.Sbe, SbeEditState.SuppressActionNotification, SbeEditState.SuppressActionError);
             errors = [.. controllerService.Errors];
+            // A refused save stays in edit mode with its changes.
+            if (errors.Count > 0) return;
             // Create and change actions run only when the upsert left no errors in the controller
             // service.
             if (controllerService.Errors.Count == 0)

@@ -30,6 +30,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
         private bool allowUpdate;
         private bool allowDelete;
         private SbeEditState subscribedEditState;
+        /// <summary>Renewed when the record changes, so the user action buttons check their conditions again.</summary>
+        private Guid refreshId = Guid.NewGuid();
 
         protected override async Task OnParametersSetAsync()
         {
@@ -38,6 +40,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
                 Unsubscribe();
                 subscribedEditState = SbeEditState;
                 SbeEditState.OnEditModeChange += OnEditModeChange;
+                SbeEditState.OnSbeChange += OnSbeChange;
             }
             await EvaluateRights();
         }
@@ -64,6 +67,12 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
             StateHasChanged();
         });
 
+        private void OnSbeChange(bool changed) => InvokeAsync(() =>
+        {
+            refreshId = Guid.NewGuid();
+            StateHasChanged();
+        });
+
         private bool IsStored => SbeEditState.Sbe.Data.EditMode != EditModes.AddNew;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -82,13 +91,20 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
                 var actions = SelectedUserActions == null || SelectedUserActions.Count == 0
                     ? SbeEditState.UserActions
                     : SbeEditState.UserActions.Where(x => SelectedUserActions.Contains(x.ActionId));
-                foreach (var userAction in actions)
+                builder.OpenComponent<CascadingValue<Guid>>(190);
+                builder.AddComponentParameter(191, "Name", "RefreshID");
+                builder.AddComponentParameter(192, "Value", refreshId);
+                builder.AddComponentParameter(193, "ChildContent", (RenderFragment)(buttons =>
                 {
-                    builder.OpenComponent<UserActionButton>(200);
-                    builder.SetKey(userAction);
-                    builder.AddComponentParameter(210, "UserAction", userAction);
-                    builder.CloseComponent();
-                }
+                    foreach (var userAction in actions)
+                    {
+                        buttons.OpenComponent<UserActionButton>(200);
+                        buttons.SetKey(userAction);
+                        buttons.AddComponentParameter(210, "UserAction", userAction);
+                        buttons.CloseComponent();
+                    }
+                }));
+                builder.CloseComponent();
             }
 
             if (ShowActionButtons && !SbeEditState.EditMode)
@@ -169,6 +185,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
             if (subscribedEditState != null)
             {
                 subscribedEditState.OnEditModeChange -= OnEditModeChange;
+                subscribedEditState.OnSbeChange -= OnSbeChange;
                 subscribedEditState = null;
             }
         }
