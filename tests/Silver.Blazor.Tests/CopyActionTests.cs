@@ -22,7 +22,7 @@ public class CopyActionTests : SampleContext
 
         fields["Price"].QuerySelector("input").Change("");
         view.Button("Save").Click();
-        Assert.Equal("Price is Required!", view.Find(".sf-dialog .invalid-feedback").TextContent);
+        view.Eventually(() => Assert.Equal("Price is Required!", view.Find(".sf-dialog .invalid-feedback").TextContent));
         Assert.DoesNotContain(view.FindAll("button"), b => b.TextContent == "Add");
         view.Find(".sf-dialog input[type=number]").Change("4.2");
         view.Button("Save").Click();
