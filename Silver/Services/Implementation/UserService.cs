@@ -1,3 +1,4 @@
+// Stand-in for the sign-in service: one configured user, no real authentication.
 using Silver.Models;
 
 namespace Silver.Services.Implementation
