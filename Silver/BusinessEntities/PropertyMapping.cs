@@ -9,8 +9,6 @@ namespace Silver.BusinessEntities
     /// </summary>
     public class PropertyMapping
     {
-        public PropertyMapping Copy() => System.Text.Json.JsonSerializer.Deserialize<PropertyMapping>(System.Text.Json.JsonSerializer.Serialize(this))!;
-
         public string PropertyName { get; set; }
         public string DataType { get; set; }
         public string? DataStorage { get; set; }
@@ -32,6 +30,16 @@ namespace Silver.BusinessEntities
 
         [JsonIgnore]
         public PropertyInput InputControl => Input;
+
+        /// <summary>
+        /// A copy whose own flags and input rules can change without touching this mapping.
+        /// </summary>
+        public PropertyMapping Copy()
+        {
+            var copy = (PropertyMapping)MemberwiseClone();
+            copy.Input = Input.Copy();
+            return copy;
+        }
     }
 
     public class PropertyLabel
@@ -80,5 +88,7 @@ namespace Silver.BusinessEntities
         public bool AllowDownload { get; set; }
         public bool ShowPreview { get; set; }
         public bool InlinePreview { get; set; }
+
+        public PropertyInput Copy() => (PropertyInput)MemberwiseClone();
     }
 }

@@ -56,20 +56,23 @@ public class FrameworkRuleTests : SampleContext
         Assert.Equal(4.5, (await Controllers.GetSbeAsync(bc, "1")).Data.Property("Price")!.Value);
     }
 
-    [Fact]
-    public void BEViewShowsTheErrorsOfARefusedSaveAndDoesNotReportItSaved()
+    [Theory]
+    [InlineData("Save", "Update")]
+    [InlineData("Save and copy", null)]
+    public void BEViewShowsTheErrorsOfARefusedSaveAndKeepsTheRecord(string button, string? answer)
     {
         var completions = new List<string?>();
         var state = EditState("Quotes", "1");
         var view = RenderView(state, EventCallback.Factory.Create<string>(this, completions.Add));
         view.ClickButton(".action-buttons", "Edit");
         view.Enter("Price", "-1");
-        view.ClickButton(".action-buttons", "Save");
-        view.ClickButton(".sf-dialog-footer", "Update");
+        view.ClickButton(".action-buttons", button);
+        if (answer != null) view.ClickButton(".sf-dialog-footer", answer);
 
         view.WaitForAssertion(() => Assert.Contains("CHECK constraint failed", view.Find(".errors-component").TextContent), Patience);
         Assert.DoesNotContain("saved", completions);
         Assert.True(state.EditMode);
+        Assert.Equal((EditModes.Update, "1"), (state.Sbe.Data.EditMode, state.Sbe.Data.EntityIdentifier));
     }
 
     [Theory]

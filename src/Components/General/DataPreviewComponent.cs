@@ -44,7 +44,7 @@ namespace Silver.Blazor.Components.General
                 builder.OpenElement(10, "img");
                 builder.AddAttribute(11, "class", "img-fluid");
                 builder.AddAttribute(12, "alt", FileName ?? "preview");
-                builder.AddAttribute(13, "src", $"data:{ImageMimeType(Data)};base64,{Convert.ToBase64String(Data)}");
+                builder.AddAttribute(13, "src", $"data:{SilverFileService.ImageContentType(Data)};base64,{Convert.ToBase64String(Data)}");
                 builder.CloseElement();
             }
             else if (IsPdf(Data))
@@ -105,15 +105,6 @@ namespace Silver.Blazor.Components.General
 
         private static bool IsPdf(byte[] data) =>
             data.Length >= 4 && data[0] == 0x25 && data[1] == 0x50 && data[2] == 0x44 && data[3] == 0x46;
-
-        private static string ImageMimeType(byte[] data)
-        {
-            if (data.Length >= 3 && data[0] == 0xFF && data[1] == 0xD8) return "image/jpeg";
-            if (data.Length >= 3 && data[0] == 0x47 && data[1] == 0x49 && data[2] == 0x46) return "image/gif";
-            if (data.Length >= 2 && data[0] == 0x42 && data[1] == 0x4D) return "image/bmp";
-            if (data.Length >= 12 && Encoding.ASCII.GetString(data, 8, 4) == "WEBP") return "image/webp";
-            return "image/png";
-        }
 
         private static bool TryReadText(byte[] data, out string text)
         {

@@ -221,6 +221,12 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
             return;
         }
         await Save();
+        // A refused save keeps the record and shows its errors.
+        if (errors is { Count: > 0 })
+        {
+            await InvokeAsync(StateHasChanged);
+            return;
+        }
         // Clearing the key and switching to AddNew makes the next save insert a new record holding
         // the same field values instead of updating the saved one.
         SbeEditState.Sbe.Data.KeyProperty.Value = null;
@@ -238,6 +244,12 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
             return;
         }
         await Save();
+        // A refused save keeps the record and shows its errors.
+        if (errors is { Count: > 0 })
+        {
+            await InvokeAsync(StateHasChanged);
+            return;
+        }
 
         // If the new record cannot be fetched, the saved record stays in view with edit mode
         // already off.
