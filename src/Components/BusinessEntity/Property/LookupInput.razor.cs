@@ -10,46 +10,19 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
     /// <summary>
     /// Picks the value of a lookup property from its lookup table in a popup.
     /// </summary>
-    public partial class LookupInput : SilverSolutionComponentBase, IDisposable
+    public partial class LookupInput : SbepInputBase
     {
-        [CascadingParameter(Name = "SbeEditState")]
-        public SbeEditState SbeEditState { get; set; }
-
         [Inject]
         IAppState appState { get; set; }
 
         [Inject]
         IControllerService controllerService { get; set; }
 
-        [Parameter]
-        public BusinessEntityProperty Sbep { get; set; }
-
-        private bool Invalid { get; set; }
-        private string ValidationError { get; set; }
         private DataTable lookupTable;
         private bool popupVisible;
         private string? searchTerm;
 
         private OleDbDomain Domain => Sbep.Mapping.Input.LookUp.Domains.OleDB;
-
-        protected override void OnInitialized()
-        {
-            SbeEditState.OnFormValidated += OnStateChanged;
-            SbeEditState.OnSbeChange += OnSbeChange;
-            SbeEditState.OnEditModeChange += OnStateChanged;
-        }
-
-        private void OnStateChanged() => InvokeAsync(StateHasChanged);
-
-        private void OnSbeChange(bool changed) => InvokeAsync(StateHasChanged);
-
-        public void Dispose()
-        {
-            if (SbeEditState is null) return;
-            SbeEditState.OnFormValidated -= OnStateChanged;
-            SbeEditState.OnSbeChange -= OnSbeChange;
-            SbeEditState.OnEditModeChange -= OnStateChanged;
-        }
 
         /// <summary>
         /// Reloads the lookup table (its where-appends read other properties). With openPopup the popup opens on

@@ -9,19 +9,11 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
     /// <summary>
     /// The input of one property, chosen by its data type and control: text, number, boolean, date, password or HTML.
     /// </summary>
-    public partial class SilverInput : SilverSolutionComponentBase, IDisposable
+    public partial class SilverInput : SbepInputBase
     {
-        [CascadingParameter(Name = "SbeEditState")]
-        public SbeEditState SbeEditState { get; set; }
-
         [Inject]
         IAppState appState { get; set; }
 
-        [Parameter]
-        public BusinessEntityProperty Sbep { get; set; }
-
-        private bool Invalid { get; set; }
-        private string ValidationError { get; set; }
         private string? rawText;
         private string? typeError;
         private BusinessEntityProperty? shownSbep;
@@ -58,13 +50,6 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
         private string? Bound(object? limit) => DataType is "int" or "float" && limit is double d ? d.ToString(CultureInfo.InvariantCulture) : null;
 
-        protected override void OnInitialized()
-        {
-            SbeEditState.OnFormValidated += OnFormValidated;
-            SbeEditState.OnSbeChange += OnSbeChange;
-            SbeEditState.OnEditModeChange += OnEditModeChange;
-        }
-
         protected override void OnParametersSet()
         {
             if (!ReferenceEquals(shownSbep, Sbep))
@@ -74,22 +59,10 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             }
         }
 
-        private void OnFormValidated() => InvokeAsync(StateHasChanged);
-
-        private void OnSbeChange(bool changed) => InvokeAsync(StateHasChanged);
-
-        private void OnEditModeChange()
+        protected override void OnEditModeChange()
         {
             ClearPending();
-            InvokeAsync(StateHasChanged);
-        }
-
-        public void Dispose()
-        {
-            if (SbeEditState is null) return;
-            SbeEditState.OnFormValidated -= OnFormValidated;
-            SbeEditState.OnSbeChange -= OnSbeChange;
-            SbeEditState.OnEditModeChange -= OnEditModeChange;
+            base.OnEditModeChange();
         }
 
         private void ClearPending()

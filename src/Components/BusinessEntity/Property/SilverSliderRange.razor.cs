@@ -9,37 +9,14 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
     /// A start and an end slider over the property's range, writing into the property and its range end property;
     /// the start never passes the end.
     /// </summary>
-    public partial class SilverSliderRange : SilverSolutionComponentBase, IDisposable
+    public partial class SilverSliderRange : SbepInputBase
     {
-        [CascadingParameter(Name = "SbeEditState")]
-        public SbeEditState SbeEditState { get; set; }
-
-        [Parameter]
-        public BusinessEntityProperty Sbep { get; set; }
-
         [Parameter]
         public BusinessEntityProperty EndRangeSbep { get; set; }
 
         private double Min => Sbep.Mapping.Input.MinValue is double min ? min : 0;
         private double Max => Sbep.Mapping.Input.MaxValue is double max ? max : 100;
         private string Step => Sbep.Mapping.DataType == "int" ? "1" : "any";
-
-        protected override void OnInitialized()
-        {
-            SbeEditState.OnSbeChange += OnSbeChange;
-            SbeEditState.OnEditModeChange += OnEditModeChange;
-        }
-
-        private void OnSbeChange(bool changed) => InvokeAsync(StateHasChanged);
-
-        private void OnEditModeChange() => InvokeAsync(StateHasChanged);
-
-        public void Dispose()
-        {
-            if (SbeEditState is null) return;
-            SbeEditState.OnSbeChange -= OnSbeChange;
-            SbeEditState.OnEditModeChange -= OnEditModeChange;
-        }
 
         private double Position(BusinessEntityProperty? sbep) =>
             double.TryParse(sbep?.ValueToString, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : Min;

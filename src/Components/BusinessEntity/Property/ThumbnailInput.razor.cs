@@ -9,38 +9,11 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
     /// <summary>
     /// Shows an image property as a thumbnail and, in edit mode, lets the user choose or remove the image.
     /// </summary>
-    public partial class ThumbnailInput : SilverSolutionComponentBase, IDisposable
+    public partial class ThumbnailInput : SbepInputBase
     {
-        [CascadingParameter(Name = "SbeEditState")]
-        public SbeEditState SbeEditState { get; set; }
-
         [Parameter]
         public SilverBusinessEntity Sbe { get; set; }
 
-        [Parameter]
-        public BusinessEntityProperty Sbep { get; set; }
-
-        private bool Invalid { get; set; }
-        private string ValidationError { get; set; }
-
-        protected override void OnInitialized()
-        {
-            SbeEditState.OnFormValidated += OnStateChanged;
-            SbeEditState.OnSbeChange += OnSbeChange;
-            SbeEditState.OnEditModeChange += OnStateChanged;
-        }
-
-        private void OnStateChanged() => InvokeAsync(StateHasChanged);
-
-        private void OnSbeChange(bool changed) => InvokeAsync(StateHasChanged);
-
-        public void Dispose()
-        {
-            if (SbeEditState is null) return;
-            SbeEditState.OnFormValidated -= OnStateChanged;
-            SbeEditState.OnSbeChange -= OnSbeChange;
-            SbeEditState.OnEditModeChange -= OnStateChanged;
-        }
 
         private async Task OnFileChange(InputFileChangeEventArgs e)
         {
