@@ -14,7 +14,6 @@ namespace Silver.Services
         public IBusinessEntity BusinessEntity { get; set; }
         public string DisplayLabel { get; set; }
         public CancellationTokenSource Cancellation { get; set; }
-        public bool IsCompleted { get; set; }
 
         /// <summary>
         /// Cancels inline and returns a completed task, so a caller that blocks on it (a component's Dispose) cannot deadlock.

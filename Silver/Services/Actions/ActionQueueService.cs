@@ -57,7 +57,6 @@ namespace Silver.Services.Implementation
             bool userDone;
             lock (sync)
             {
-                actionHandler.IsCompleted = true;
                 var user = actionHandler.User.CurrentUserName;
                 if (!queue.TryGetValue(user, out var handlers) || !handlers.Remove(actionHandler))
                 {
@@ -77,7 +76,7 @@ namespace Silver.Services.Implementation
             lock (sync)
             {
                 var handlers = queue.TryGetValue(user.CurrentUserName, out var list)
-                    ? list.Where(h => !h.IsCompleted && h.UserAction.ActionId == actionId && h.BusinessEntity?.KeyProperty.ValueToString == entityKey).ToList()
+                    ? list.Where(h => h.UserAction.ActionId == actionId && h.BusinessEntity?.KeyProperty.ValueToString == entityKey).ToList()
                     : new List<ActionHandler>();
                 return Task.FromResult(handlers);
             }
@@ -89,20 +88,9 @@ namespace Silver.Services.Implementation
             Complete(actionHandler);
         }
 
-        public Task CleanCompletedTasks()
-        {
-            lock (sync)
-            {
-                foreach (var user in queue.Keys.ToList())
-                {
-                    queue[user].RemoveAll(h => h.IsCompleted);
-                    if (queue[user].Count == 0)
-                    {
-                        queue.Remove(user);
-                    }
-                }
-            }
-            return Task.CompletedTask;
-        }
+        /// <summary>
+        /// Nothing to clean: a handler leaves the queue as it completes (Complete).
+        /// </summary>
+        public Task CleanCompletedTasks() => Task.CompletedTask;
     }
 }

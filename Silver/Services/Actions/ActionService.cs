@@ -23,17 +23,15 @@ namespace Silver.Services.Implementation
         private readonly IActionQueueService actionQueueService;
         private readonly IValueEvaluatorService valueEvaluatorService;
         private readonly IMathService mathService;
-        private readonly ISolutionService solutionService;
 
         public ActionService(IControllerService controllerService, IUserService userService, IActionQueueService actionQueueService,
-            IValueEvaluatorService valueEvaluatorService, IMathService mathService, ISolutionService solutionService)
+            IValueEvaluatorService valueEvaluatorService, IMathService mathService)
         {
             this.controllerService = controllerService;
             this.userService = userService;
             this.actionQueueService = actionQueueService;
             this.valueEvaluatorService = valueEvaluatorService;
             this.mathService = mathService;
-            this.solutionService = solutionService;
         }
 
         public event Action<AlertAction, TaskCompletionSource<bool>, CancellationTokenSource> OnConfirmActionRequest;
@@ -43,7 +41,7 @@ namespace Silver.Services.Implementation
         public event Action<bool, string, Guid, CancellationTokenSource> OnLoading;
 
         public List<UserAction> GetUserActions(SilverSolution solution, string entityName)
-            => (solution ?? solutionService.GetSolution()).UserActions
+            => solution.UserActions
                 .Where(ua => string.Equals(ua.EntityName, entityName, StringComparison.OrdinalIgnoreCase)).ToList();
 
         public Task<bool> EvaluateUserActionVisibility(SilverSolution solution, UserAction userAction, IBusinessEntity data)
@@ -75,7 +73,7 @@ namespace Silver.Services.Implementation
                     }
                     var step = JsonSerializer.Deserialize<BaseAction>(JsonSerializer.Serialize(configuredStep));
                     step.LocalVariables.Add(new ActionVariable(step, EntityVariable, data, ActionVariableTypes.BusinessEntityData));
-                    var stepResult = await RunStep(solution ?? solutionService.GetSolution(), userAction, step, data, stateId, cts);
+                    var stepResult = await RunStep(solution, userAction, step, data, stateId, cts);
                     if (stepResult != null)
                     {
                         return stepResult;
@@ -108,7 +106,7 @@ namespace Silver.Services.Implementation
         /// </summary>
         public async Task RunEventAction(SilverSolution solution, SilverBusinessEntity sbe, EventActionType eventType)
         {
-            var steps = (solution ?? solutionService.GetSolution()).EventActions
+            var steps = solution.EventActions
                 .Where(ea => ea.EventType == eventType && string.Equals(ea.EntityName, sbe.Configuration.Name, StringComparison.OrdinalIgnoreCase))
                 .SelectMany(ea => ea.Steps).OfType<SetPropertyAction>().ToList();
             if (steps.Count == 0)
