@@ -1,5 +1,7 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Silver.BusinessEntities;
 using Silver.Blazor.ExtendedServices;
 using Silver.Models;
@@ -70,6 +72,30 @@ public class EditSaveDeleteTests : SampleContext
         Assert.Equal(keys, string.Join(",", Products().Select(x => x.EntityIdentifier)));
         Assert.Equal(status, Text(state.Sbe.Data, "Status"));
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
+    }
+
+    [Fact]
+    public void ACancelledDeleteLeavesNoChangeForCancelToAskAbout()
+    {
+        var view = RenderView(EditState("Products", "2"), OnComplete);
+        view.ClickButton(".action-buttons", "Delete");
+        view.ClickButton(".sf-dialog-footer", "Cancel");
+        view.ClickButton(".action-buttons", "Edit");
+        view.ClickButton(".action-buttons", "Cancel");
+
+        view.WaitForAssertion(() => Assert.Equal(2, completions.Count), Patience);
+        Assert.Empty(view.FindAll(".sf-dialog-footer"));
+    }
+
+    [Fact]
+    public void TheExampleLeavesADeletedRecordForTheListWithoutLoggingAnError()
+    {
+        var page = Render<Example.Components.Pages.Record>(p => p.Add(x => x.Controller, "Products").Add(x => x.Key, "2"));
+        page.WaitForAssertion(() => page.FindAll(".action-buttons button").Single(x => x.TextContent.Trim() == "Delete").Click(), Patience);
+        page.WaitForAssertion(() => page.FindAll(".sf-dialog-footer button").Single(x => x.TextContent.Trim() == "Delete").Click(), Patience);
+
+        page.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri), Patience);
+        Assert.DoesNotContain(Services.GetFakeLogCollector().GetSnapshot(), x => x.Level >= LogLevel.Error);
     }
 
     [Theory]

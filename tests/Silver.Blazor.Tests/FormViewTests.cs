@@ -34,6 +34,20 @@ public class FormViewTests : SampleContext
         Assert.Equal("Required", view.Find(".required-switch .form-check-label").TextContent);
     }
 
+    [Fact]
+    public void TheGridLayoutsFilterItemsAndItsHeaderBarShowOneState()
+    {
+        var view = RenderView(EditState("ProductOverview", "1"));
+        view.WaitForState(() => view.FindAll(".required-switch input").Count == 2, Patience);
+        view.FindAll(".visibility-slider-container input")[1].Input("3");
+        view.FindAll(".view-modes-container")[1].QuerySelectorAll("button")[1].Click();
+        view.FindAll(".required-switch input")[1].Change(true);
+
+        view.WaitForAssertion(() => Assert.Equal(["Required", "Required"], view.FindAll(".required-switch .form-check-label").Select(x => x.TextContent)), Patience);
+        Assert.All(view.FindAll(".view-modes-container"), x => Assert.Contains("active", x.QuerySelectorAll("button")[1].ClassList));
+        Assert.All(view.FindAll(".visibility-slider-container input"), x => Assert.Equal(("3", "3"), (x.GetAttribute("value"), x.GetAttribute("max"))));
+    }
+
     [Theory]
     [InlineData(2, "Data sheet,Manual,Order quantity,SKU")]
     [InlineData(3, "Data sheet,Link,Manual,Order quantity,SKU,Secret")]

@@ -96,13 +96,15 @@ public class InputTests : SampleContext
         await app.StartAsync();
         Edit(s => s.Sbe.Data.Property("SheetName").Mapping.FileServerEndpoint = app.Urls.Single() + "/fileserver");
 
-        FileField("SheetName").FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Sheet", "sheet.txt"));
+        FileField("SheetName").FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("a,b", "sheet.csv"));
 
-        view.WaitForAssertion(() => Assert.Equal("sheet.txt", Data.Property("SheetName").Value), TimeSpan.FromSeconds(5));
+        view.WaitForAssertion(() => Assert.Equal("sheet.csv", Data.Property("SheetName").Value), TimeSpan.FromSeconds(5));
         Assert.False(FileField("SheetName").Instance.Uploading);
         var key = Data.Property("SheetKey").Value;
         Save();
-        Assert.Equal(("sheet.txt", key), (Stored().Property("SheetName").Value, Stored().Property("SheetKey").Value));
+        Assert.Equal(("sheet.csv", key), (Stored().Property("SheetName").Value, Stored().Property("SheetKey").Value));
+        FileField("SheetName").Find("button.btn-secondary").Click();
+        view.WaitForAssertion(() => Assert.Equal("a,b", view.Find(".sf-dialog .data-preview-text").TextContent), TimeSpan.FromSeconds(5));
         Directory.Delete(files, true);
     }
 
@@ -126,6 +128,18 @@ public class InputTests : SampleContext
         Assert.Equal((20, 20), (stored.Property("MinQty").Value, stored.Property("MaxQty").Value));
     }
 
+    [Fact]
+    public void AClearedStartDateIsStoredAsNoDateWithoutAMessage()
+    {
+        Edit();
+        Field("Available").QuerySelector(".sf-start-date").Input("");
+
+        Save();
+
+        Assert.Null(Stored().Property("AvailableFrom").Value);
+        Assert.Equal("", Field("Available").QuerySelector(".error").TextContent.Trim());
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -142,6 +156,8 @@ public class InputTests : SampleContext
             Assert.Equal(image ? bytes : old, Data.Property("Photo").Value);
             Assert.Equal(!image, Field("Photo").TextContent.Contains("Photo is not a valid image"));
         });
+        Save();
+        Assert.DoesNotContain("not a valid image", Field("Photo").TextContent);
     }
 
     [Fact]

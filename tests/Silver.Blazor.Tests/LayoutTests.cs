@@ -108,6 +108,15 @@ public class LayoutTests : SampleContext
     }
 
     [Fact]
+    public void TheExampleShowsWhichMethodWasAskedForWhichRecord()
+    {
+        var page = Render<Example.Components.Pages.Record>(p => p.Add(x => x.Controller, "Products").Add(x => x.Key, "1"));
+        page.WaitForAssertion(() => page.FindAll(".action-buttons button").Single(x => x.TextContent == "Recalculate").Click());
+
+        page.WaitForAssertion(() => Assert.Equal("Recalculate requested for Claw hammer", page.Find(".method-request").TextContent));
+    }
+
+    [Fact]
     public void ImageViewerShowsTheFirstImageAndThumbnailsOnlyForTwoOrMore()
     {
         var bc = Controllers.GetController("Products");

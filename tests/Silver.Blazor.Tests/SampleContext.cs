@@ -4,6 +4,7 @@ using Example;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Silver.Application;
 using Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 using Silver.Blazor.ExtendedServices;
@@ -34,6 +35,7 @@ public abstract class SampleContext : BunitContext
             File.Copy(Path.Combine(AppContext.BaseDirectory, "sample", file), Path.Combine(folder, file));
         }
         Services.AddSilverBlazor(Path.Combine(folder, "solution.json"));
+        Services.AddFakeLogging();
         JSInterop.Mode = JSRuntimeMode.Loose;
         Solution = Services.GetRequiredService<ISolutionService>().GetSolution();
         SampleDatabase.EnsureCreated(Solution.Configuration.ConnectionString, Path.Combine(folder, "sample.sql"));

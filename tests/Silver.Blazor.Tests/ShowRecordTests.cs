@@ -48,6 +48,17 @@ public class ShowRecordTests : SampleContext
 
         Assert.Equal(href, view.Field(label).QuerySelector(".value a")?.GetAttribute("href"));
     }
+
+    [Fact]
+    public void TheControllerTitleLinksToTheExamplesListOfThatControllersRecords()
+    {
+        var view = RenderView(EditState("ProductOverview", "1"));
+        var controller = view.Find("a.control-title").GetAttribute("href")!;
+
+        var list = Render<Example.Components.Pages.Home>(p => p.Add(x => x.Controller, controller));
+        list.WaitForAssertion(() => Assert.Equal(["Product overview"], list.FindAll("h2").Select(x => x.TextContent)), Patience);
+        Assert.Equal(["Claw hammer", "Garden hose"], list.FindAll("li a").Select(x => x.TextContent));
+    }
 }
 
 /// <summary>Finds the fields and buttons of a rendered BEView by their visible text.</summary>

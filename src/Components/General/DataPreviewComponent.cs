@@ -11,12 +11,35 @@ namespace Silver.Blazor.Components.General
     public class DataPreviewComponent : SilverSolutionComponentBase
     {
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".webp", ".svg" };
-        private static readonly string[] FrameExtensions = { ".pdf", ".txt", ".csv", ".json", ".xml", ".log", ".md", ".htm", ".html" };
+        private static readonly string[] FrameExtensions = { ".pdf", ".htm", ".html" };
+        // A frame would let the browser download types such as text/csv, so these are read and shown as text.
+        private static readonly string[] TextExtensions = { ".txt", ".csv", ".json", ".xml", ".log", ".md" };
+        private static readonly HttpClient Http = new();
+
+        [Inject] private NavigationManager Navigation { get; set; }
+        private string readLink;
+        private byte[] linkData;
 
         [Parameter] public byte[] Data { get; set; }
         [Parameter] public string FileName { get; set; }
         [Parameter] public string Link { get; set; }
         [Parameter] public string Id { get; set; }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            if (Link == readLink) return;
+            readLink = Link;
+            linkData = null;
+            if (Data != null || !TextExtensions.Contains(Path.GetExtension(FileName ?? "").ToLowerInvariant())) return;
+            try
+            {
+                linkData = await Http.GetByteArrayAsync(Navigation.ToAbsoluteUri(Link));
+            }
+            catch (HttpRequestException e)
+            {
+                ManageError(e);
+            }
+        }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -26,9 +49,9 @@ namespace Silver.Blazor.Components.General
             {
                 builder.AddAttribute(2, "id", "data-preview-" + Id);
             }
-            if (Data != null)
+            if ((Data ?? linkData) != null)
             {
-                BuildFromData(builder);
+                BuildFromData(builder, Data ?? linkData);
             }
             else if (!string.IsNullOrEmpty(Link))
             {
@@ -37,19 +60,19 @@ namespace Silver.Blazor.Components.General
             builder.CloseElement();
         }
 
-        private void BuildFromData(RenderTreeBuilder builder)
+        private void BuildFromData(RenderTreeBuilder builder, byte[] data)
         {
-            if (SilverFileService.IsValidImage(Data))
+            if (SilverFileService.IsValidImage(data))
             {
                 builder.OpenElement(10, "img");
                 builder.AddAttribute(11, "class", "img-fluid");
                 builder.AddAttribute(12, "alt", FileName ?? "preview");
-                builder.AddAttribute(13, "src", $"data:{SilverFileService.ImageContentType(Data)};base64,{Convert.ToBase64String(Data)}");
+                builder.AddAttribute(13, "src", $"data:{SilverFileService.ImageContentType(data)};base64,{Convert.ToBase64String(data)}");
                 builder.CloseElement();
             }
-            else if (IsPdf(Data))
+            else if (IsPdf(data))
             {
-                var url = "data:application/pdf;base64," + Convert.ToBase64String(Data);
+                var url = "data:application/pdf;base64," + Convert.ToBase64String(data);
                 builder.OpenElement(14, "iframe");
                 builder.AddAttribute(15, "class", "data-preview-frame");
                 builder.AddAttribute(16, "style", "width:100%;height:70vh;border:0;");
@@ -61,7 +84,7 @@ namespace Silver.Blazor.Components.General
                 builder.AddContent(21, "Open PDF");
                 builder.CloseElement();
             }
-            else if (TryReadText(Data, out var text))
+            else if (TryReadText(data, out var text))
             {
                 builder.OpenElement(22, "pre");
                 builder.AddAttribute(23, "class", "data-preview-text");

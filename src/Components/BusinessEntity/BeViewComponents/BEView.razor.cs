@@ -285,8 +285,10 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
 
     private async Task Cancel()
     {
-        // Cancel keeps the change flag set so the edits are still treated as unsaved.
-        SbeEditState.SbeChanged = true;
+        // Cancelling a save or discard keeps the change flag set so the edits are still treated as
+        // unsaved; cancelling a delete changes nothing.
+        if (confirmationType != ConfirmationType.Delete)
+            SbeEditState.SbeChanged = true;
         showConfirmation = false;
         await OnCompelete.InvokeAsync();
     }

@@ -8,10 +8,15 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 /// A range input from 1 to the highest priority of the record's properties that sets the edit
 /// state's priority level.
 /// </summary>
-public class BeViewFieldsVisibilitySlider : SilverSolutionComponentBase
+public class BeViewFieldsVisibilitySlider : SilverSolutionComponentBase, IDisposable
 {
     [CascadingParameter(Name = "SbeEditState")]
     public SbeEditState SbeEditState { get; set; }
+
+    // Another slider on the page may change the level; this one shows it too.
+    protected override void OnInitialized() => SbeEditState.PeriorityState.PeriorityChanged += OnPeriorityChanged;
+    private void OnPeriorityChanged() => InvokeAsync(StateHasChanged);
+    public void Dispose() => SbeEditState.PeriorityState.PeriorityChanged -= OnPeriorityChanged;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

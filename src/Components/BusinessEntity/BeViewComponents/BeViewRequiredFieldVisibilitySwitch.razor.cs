@@ -11,11 +11,16 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 /// Shows a switch that limits the view to required fields, bound two-way to the edit state's
 /// RequiredOnly flag.
 /// </summary>
-public class BeViewRequiredFieldVisibilitySwitch : SilverSolutionComponentBase
+public class BeViewRequiredFieldVisibilitySwitch : SilverSolutionComponentBase, IDisposable
 {
 
     [CascadingParameter(Name = "SbeEditState")]
     public SbeEditState SbeEditState { get; set; }
+
+    // Another switch on the page may change the flag; this one shows it too.
+    protected override void OnInitialized() => SbeEditState.PeriorityState.PeriorityChanged += OnPeriorityChanged;
+    private void OnPeriorityChanged() => InvokeAsync(StateHasChanged);
+    public void Dispose() => SbeEditState.PeriorityState.PeriorityChanged -= OnPeriorityChanged;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

@@ -11,9 +11,14 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 /// Three buttons choose form, table or compact table view; the one matching the app state's current
 /// view is marked selected.
 /// </summary>
-public class CompactViewSwitcher : SilverSolutionComponentBase
+public class CompactViewSwitcher : SilverSolutionComponentBase, IDisposable
 {
     [Inject]  private IAppState appState { get; set; }
+
+    // Another switcher on the page may change the view; this one shows it too.
+    protected override void OnInitialized() => appState.OnChange += OnAppStateChanged;
+    private void OnAppStateChanged() => InvokeAsync(StateHasChanged);
+    public void Dispose() => appState.OnChange -= OnAppStateChanged;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

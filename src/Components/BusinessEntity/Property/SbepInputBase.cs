@@ -30,7 +30,12 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
         private void OnSbeChange(bool changed) => Redraw();
 
-        protected virtual void OnEditModeChange() => Redraw();
+        /// <summary>A message of the edit that ended (saved, cancelled) is not kept.</summary>
+        protected virtual void OnEditModeChange()
+        {
+            Invalid = false;
+            Redraw();
+        }
 
         public void Dispose()
         {

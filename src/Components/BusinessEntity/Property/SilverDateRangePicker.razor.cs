@@ -183,8 +183,8 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                     BepAttributes.Add("disabled", true); // for input
                 } 
                 // Backing fields are written directly here so loading existing dates does not send
-                // them back to the edit state as changes.
-                if (Sbep.Value != null)
+                // them back to the edit state as changes. A cleared date (empty text) is no value.
+                if (Sbep.ValueToString != "")
                 {
                     // A value that DateTime.TryParse rejects keeps the previous picker date and
                     // only adds a message shown under the field.
