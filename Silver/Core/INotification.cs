@@ -11,7 +11,6 @@ namespace Silver.Core
 
         public enum NotificationType
         {
-            Information,
             Success,
             Warning,
             Error

@@ -4,26 +4,12 @@ using System.Text.Json.Serialization;
 namespace Silver.Utilities
 {
     /// <summary>
-    /// Reads a JSON number into an object property as a boxed double (strings and booleans as themselves).
+    /// Reads a JSON number into an object property as a boxed double.
     /// </summary>
     public class NumberAsDoubleConverter : JsonConverter<object>
     {
         public override object? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
-        {
-            switch (reader.TokenType)
-            {
-                case JsonTokenType.Number:
-                    return reader.GetDouble();
-                case JsonTokenType.String:
-                    return reader.GetString();
-                case JsonTokenType.True:
-                    return true;
-                case JsonTokenType.False:
-                    return false;
-                default:
-                    return JsonElement.ParseValue(ref reader);
-            }
-        }
+            => reader.TokenType == JsonTokenType.Number ? reader.GetDouble() : JsonElement.ParseValue(ref reader);
 
         public override void Write(Utf8JsonWriter writer, object value, JsonSerializerOptions options)
             => JsonSerializer.Serialize(writer, value, value.GetType(), options);

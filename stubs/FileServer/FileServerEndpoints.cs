@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Routing;
 namespace Stubs.FileServer
 {
     /// <summary>
-    /// POST {prefix}: a multipart upload (one file plus form fields) is stored under a new key and
+    /// POST {prefix}: a multipart upload (one file; its form fields are not kept) is stored under a new key and
     /// answered with {"fileKey", "fileName"}; GET {prefix}/{key}?fileName=... sends the file back.
     /// </summary>
     public static class FileServerEndpoints
@@ -15,7 +15,7 @@ namespace Stubs.FileServer
         private const string ContentFile = "content";
         private const string InfoFile = "info.json";
 
-        private record StoredFileInfo(string FileName, string ContentType, Dictionary<string, string> Fields);
+        private record StoredFileInfo(string FileName, string ContentType);
 
         public static IEndpointRouteBuilder MapFileServerStandIn(this IEndpointRouteBuilder app, string prefix, string? folder = null)
         {
@@ -35,8 +35,7 @@ namespace Stubs.FileServer
                 await using (var target = File.Create(Path.Combine(directory, ContentFile)))
                     await file.CopyToAsync(target);
                 var fileName = Path.GetFileName(file.FileName);
-                var info = new StoredFileInfo(fileName, string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType,
-                    form.ToDictionary(x => x.Key, x => x.Value.ToString()));
+                var info = new StoredFileInfo(fileName, string.IsNullOrEmpty(file.ContentType) ? "application/octet-stream" : file.ContentType);
                 await File.WriteAllTextAsync(Path.Combine(directory, InfoFile), JsonSerializer.Serialize(info));
                 return Results.Json(new { fileKey = key, fileName });
             });

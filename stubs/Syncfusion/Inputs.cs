@@ -3,7 +3,6 @@ using System.Net.Http.Headers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Web;
 
 namespace Syncfusion.Blazor.Inputs
 {
@@ -14,11 +13,7 @@ namespace Syncfusion.Blazor.Inputs
     /// </summary>
     public class SfUploader : ComponentBase
     {
-        /// <summary>Trusts any certificate of a loopback host, so a development host can post to itself.</summary>
-        private static readonly HttpClient Http = new(new HttpClientHandler
-        {
-            ServerCertificateCustomValidationCallback = (request, _, _, errors) => errors == System.Net.Security.SslPolicyErrors.None || request.RequestUri.IsLoopback
-        });
+        private static readonly HttpClient Http = new();
 
         [Inject] private NavigationManager Navigation { get; set; }
 
@@ -31,13 +26,13 @@ namespace Syncfusion.Blazor.Inputs
 
         internal UploaderEvents Events { get; set; }
         internal UploaderAsyncSettings AsyncSettings { get; set; }
-        private List<IBrowserFile> chosen = new();
         private string message;
 
+        /// <summary>The chosen files go up at once (AutoUpload).</summary>
         private async Task OnFilesChosen(InputFileChangeEventArgs e)
         {
             message = null;
-            chosen = new List<IBrowserFile>();
+            var chosen = new List<IBrowserFile>();
             var files = AllowMultiple ? e.GetMultipleFiles(int.MaxValue) : new[] { e.File };
             foreach (var file in files)
             {
@@ -45,7 +40,7 @@ namespace Syncfusion.Blazor.Inputs
                 if (problem == null) chosen.Add(file);
                 else message = problem;
             }
-            if (AutoUpload) await UploadAsync();
+            await UploadAsync(chosen);
         }
 
         private string Check(IBrowserFile file)
@@ -58,10 +53,8 @@ namespace Syncfusion.Blazor.Inputs
             return null;
         }
 
-        private async Task UploadAsync()
+        private async Task UploadAsync(List<IBrowserFile> files)
         {
-            var files = chosen;
-            chosen = new List<IBrowserFile>();
             if (files.Count == 0) return;
             if (string.IsNullOrEmpty(AsyncSettings?.SaveUrl))
             {
@@ -114,7 +107,7 @@ namespace Syncfusion.Blazor.Inputs
                         if (Events != null) await Events.Success.InvokeAsync(new SuccessEventArgs { Response = new ResponseEventArgs { ResponseText = text } });
                         return;
                     }
-                    failure = new FailureEventArgs { StatusCode = (int)response.StatusCode, Message = string.IsNullOrEmpty(text) ? response.ReasonPhrase : text };
+                    failure = new FailureEventArgs { Message = string.IsNullOrEmpty(text) ? response.ReasonPhrase : text };
                 }
                 catch (Exception ex) when (ex is HttpRequestException or IOException or TaskCanceledException)
                 {
@@ -136,15 +129,6 @@ namespace Syncfusion.Blazor.Inputs
             builder.AddAttribute(6, "multiple", AllowMultiple);
             builder.AddAttribute(7, "accept", AllowedExtensions);
             builder.CloseComponent();
-            if (!AutoUpload && chosen.Count > 0)
-            {
-                builder.OpenElement(8, "button");
-                builder.AddAttribute(9, "type", "button");
-                builder.AddAttribute(10, "class", "btn btn-primary btn-sm mt-1");
-                builder.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, UploadAsync));
-                builder.AddContent(12, "Upload");
-                builder.CloseElement();
-            }
             if (message != null)
             {
                 builder.OpenElement(13, "div");
@@ -234,10 +218,9 @@ namespace Syncfusion.Blazor.Inputs
         public string ResponseText { get; set; }
     }
 
-    /// <summary>Raised through OnChunkFailure; StatusCode is 0 when no answer came.</summary>
+    /// <summary>Raised through OnChunkFailure.</summary>
     public class FailureEventArgs
     {
         public string Message { get; set; }
-        public int StatusCode { get; set; }
     }
 }

@@ -5,7 +5,7 @@ using Microsoft.AspNetCore.Components.Web;
 
 namespace Syncfusion.Blazor.Navigations
 {
-    public enum HeaderPosition { Top, Bottom, Left, Right }
+    public enum HeaderPosition { Top, Left }
 
     /// <summary>
     /// Tabs: items register themselves, the header bar is drawn from their header texts and the
@@ -53,14 +53,8 @@ namespace Syncfusion.Blazor.Navigations
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            var vertical = HeaderPlacement is HeaderPosition.Left or HeaderPosition.Right;
-            var direction = HeaderPlacement switch
-            {
-                HeaderPosition.Bottom => "flex-column-reverse",
-                HeaderPosition.Left => "flex-row",
-                HeaderPosition.Right => "flex-row-reverse",
-                _ => "flex-column"
-            };
+            var vertical = HeaderPlacement == HeaderPosition.Left;
+            var direction = vertical ? "flex-row" : "flex-column";
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", $"sf-tab header-{HeaderPlacement.ToString().ToLowerInvariant()} d-flex {direction}");
             builder.OpenElement(2, "ul");

@@ -242,7 +242,7 @@ namespace Syncfusion.Blazor.Popups
 
     /// <summary>
     /// Scoped service for predefined dialogs. Requests queue up and are answered through the
-    /// SfDialogProvider that the host places in its layout (or directly with Answer).
+    /// SfDialogProvider that the host places in its layout.
     /// </summary>
     public class SfDialogService
     {
@@ -261,13 +261,7 @@ namespace Syncfusion.Blazor.Popups
         public Task AlertAsync(string content, string title = null, DialogOptions options = null)
             => Enqueue(new DialogRequest(false, content, title, options));
 
-        /// <summary>Answers the pending request: true for the primary button, false for cancel or close.</summary>
-        public void Answer(bool confirmed)
-        {
-            var pending = Pending;
-            if (pending != null) Answer(pending, confirmed);
-        }
-
+        /// <summary>Answers a request: true for the primary button, false for cancel or close.</summary>
         public void Answer(DialogRequest request, bool confirmed)
         {
             lock (queue)

@@ -2,5 +2,5 @@
 namespace Syncfusion.Blazor
 {
     /// <summary>Animation effects named by animation settings; the stand-ins accept and ignore them.</summary>
-    public enum AnimationEffect { None, FadeIn, FadeOut, FadeZoomIn, FadeZoomOut, SlideLeftIn, SlideRightIn, ZoomIn, ZoomOut }
+    public enum AnimationEffect { None, FadeIn }
 }

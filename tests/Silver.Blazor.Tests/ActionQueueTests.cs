@@ -25,14 +25,14 @@ public class ActionQueueTests : SampleContext
         Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']"));
 
         view.Button("Restock (slow)").Click();
-        view.Eventually(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
+        view.WaitForAssertion(() => view.Find(".beview-control-bar button[title='Action Queue']").Click(), Patience);
         var cells = view.FindAll(".sf-dialog tbody tr td").Select(td => td.TextContent).ToList();
         Assert.Equal(["Restock", "demo", "Products", "Claw hammer"], cells.Where((_, i) => i is 0 or 1 or 3 or 4));
         view.Find(".sf-dialog tbody .fa-times").ParentElement.Click();
         view.Button("Accept").Click();
 
-        view.Eventually(() => Assert.Empty(Queue.InQueueActions));
-        view.Eventually(() => Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']")));
+        view.WaitForAssertion(() => Assert.Empty(Queue.InQueueActions), Patience);
+        view.WaitForAssertion(() => Assert.Empty(view.FindAll(".beview-control-bar button[title='Action Queue']")), Patience);
     }
 
     [Fact]
@@ -42,13 +42,13 @@ public class ActionQueueTests : SampleContext
         view.Button("Restock (slow)").Click();
         _ = EditState("Products", "1").ClickUserActionButton(Solution.UserActions.Single(a => a.ActionId == "product-restock"));
 
-        view.Eventually(() => view.Find(".beview-control-bar button[title='Action Queue']").Click());
-        view.Eventually(() => Assert.Equal(2, view.FindAll(".sf-dialog tbody tr").Count));
+        view.WaitForAssertion(() => view.Find(".beview-control-bar button[title='Action Queue']").Click(), Patience);
+        view.WaitForAssertion(() => Assert.Equal(2, view.FindAll(".sf-dialog tbody tr").Count), Patience);
         view.Button("Cancel all").Click();
-        view.Eventually(() => Assert.Equal("Do you want to cancel 2 actions ?", view.Find(".sf-dialog .modal-body").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Do you want to cancel 2 actions ?", view.Find(".sf-dialog .modal-body").TextContent), Patience);
         view.Button("Accept").Click();
 
-        view.Eventually(() => Assert.Empty(Queue.InQueueActions));
+        view.WaitForAssertion(() => Assert.Empty(Queue.InQueueActions), Patience);
     }
 
     [Theory]
@@ -60,7 +60,7 @@ public class ActionQueueTests : SampleContext
     {
         var view = RenderView(EditState("Products", "1"));
         view.Button("Restock (slow)").Click();
-        view.Eventually(() => Assert.NotEmpty(Queue.InQueueActions));
+        view.WaitForAssertion(() => Assert.NotEmpty(Queue.InQueueActions), Patience);
 
         var table = Render<UserActionQueueTable>(p => p.Add(x => x.AccessType, access).Add(x => x.ControllerName, controller)
             .AddCascadingValue("SbeEditState", EditState("Products", key)));
@@ -99,7 +99,7 @@ public class ActionQueueTests : SampleContext
         await Queue.CancelAction(handler);
 
         Assert.Equal(Results.Cancelled, (await run!).Result);
-        Assert.Equal(3, Controllers.Stored("Products", "1", "Quantity"));
+        Assert.Equal(3, Controllers.Stored("Products", "1").Property("Quantity")!.Value);
         Assert.Equal(["started product-restock", "completed product-restock"], events);
         Assert.Empty(Queue.InQueueActions);
         Assert.False(ActionHandlerScopeRegistry.IsInScope(handler, solutionId, "Products", "Product"));
@@ -110,7 +110,7 @@ public class ActionQueueTests : SampleContext
     {
         var view = RenderView(EditState("Products", "1"));
         view.Button("Restock (slow)").Click();
-        view.Eventually(() => Assert.NotEmpty(Queue.InQueueActions));
+        view.WaitForAssertion(() => Assert.NotEmpty(Queue.InQueueActions), Patience);
 
         var dispose = Task.Run(DisposeComponentsAsync);
 

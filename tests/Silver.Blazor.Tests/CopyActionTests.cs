@@ -11,7 +11,7 @@ public class CopyActionTests : SampleContext
         var view = RenderView(EditState("Products", "1"));
 
         view.Button("Make quote").Click();
-        view.Eventually(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent), Patience);
         var fields = view.FindAll(".sf-dialog .sbep-container").ToDictionary(f => f.QuerySelector(".label-inner .label").TextContent.Trim());
         Assert.Equal(["Product", "Price", "Note"], fields.Keys);
         Assert.Null(fields["Product"].QuerySelector("input"));
@@ -22,13 +22,13 @@ public class CopyActionTests : SampleContext
 
         fields["Price"].QuerySelector("input").Change("");
         view.Button("Save").Click();
-        view.Eventually(() => Assert.Equal("Price is Required!", view.Find(".sf-dialog .invalid-feedback").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Price is Required!", view.Find(".sf-dialog .invalid-feedback").TextContent), Patience);
         Assert.DoesNotContain(view.FindAll("button"), b => b.TextContent == "Add");
         view.Find(".sf-dialog input[type=number]").Change("4.2");
         view.Button("Save").Click();
         view.Button("Add").Click();
 
-        view.Eventually(() => Assert.Empty(view.FindAll(".sf-dialog")));
-        Assert.Equal(["Claw hammer 4.5", "Claw hammer 4.2"], Controllers.Stored("Quotes", q => $"{q.DisplayText} {q.Property("Price")!.Value}"));
+        view.WaitForAssertion(() => Assert.Empty(view.FindAll(".sf-dialog")), Patience);
+        Assert.Equal(["Claw hammer 4.5", "Claw hammer 4.2"], Controllers.Stored("Quotes").Select(q => $"{q.DisplayText} {q.Property("Price")!.Value}"));
     }
 }

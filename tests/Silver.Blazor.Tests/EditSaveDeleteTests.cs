@@ -4,9 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Silver.BusinessEntities;
 using Silver.Blazor.ExtendedServices;
-using Silver.Models;
 using Xunit;
-using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -15,8 +13,6 @@ public class EditSaveDeleteTests : SampleContext
     private readonly List<string?> completions = new();
 
     private EventCallback<string> OnComplete => EventCallback.Factory.Create<string>(this, completions.Add);
-
-    private List<IBusinessEntity> Products() => Controllers.GetSbelAsync(Controllers.GetController("Products"), []).Result.Select(x => x.Data).ToList();
 
     private static string Text(IBusinessEntity record, string property) => record.Property(property)!.ValueToString;
 
@@ -33,13 +29,13 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = key == null ? NewProductState() : EditState("Products", key);
         var view = RenderView(state, OnComplete);
-        if (key != null) view.ClickButton(".action-buttons", "Edit");
+        if (key != null) view.Button("Edit", ".action-buttons").Click();
         view.Enter("Name", "Bow saw");
-        view.ClickButton(".action-buttons", "Save");
-        view.ClickButton(".sf-dialog-footer", answer);
+        view.Button("Save", ".action-buttons").Click();
+        view.Button(answer, ".sf-dialog-footer").Click();
 
         view.WaitForAssertion(() => Assert.Equal("saved", Assert.Single(completions)), Patience);
-        var stored = Controllers.GetSbeAsync(Controllers.GetController("Products"), state.Sbe.Data.EntityIdentifier).Result.Data;
+        var stored = Controllers.Stored("Products", state.Sbe.Data.EntityIdentifier);
         Assert.Equal(["Bow saw", status, changes], new[] { "Name", "Status", "ChangeCount" }.Select(x => Text(stored, x)));
         Assert.False(state.EditMode);
         Assert.Empty(view.Find(".BeViewForm-container").QuerySelectorAll("input"));
@@ -49,13 +45,13 @@ public class EditSaveDeleteTests : SampleContext
     public void AnEmptyRequiredFieldStopsTheSaveWithItsMessage()
     {
         var view = RenderView(EditState("Products", "1"));
-        view.ClickButton(".action-buttons", "Edit");
+        view.Button("Edit", ".action-buttons").Click();
         view.Enter("Name", "");
-        view.ClickButton(".action-buttons", "Save");
+        view.Button("Save", ".action-buttons").Click();
 
         view.WaitForAssertion(() => Assert.Equal("Name is Required!", view.Field("Name").QuerySelector(".invalid-feedback")?.TextContent), Patience);
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
-        Assert.Equal("Claw hammer", Text(Products()[0], "Name"));
+        Assert.Equal("Claw hammer", Text(Controllers.Stored("Products")[0], "Name"));
     }
 
     [Theory]
@@ -65,11 +61,11 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = EditState("Products", "2");
         var view = RenderView(state, OnComplete);
-        view.ClickButton(".action-buttons", "Delete");
-        view.ClickButton(".sf-dialog-footer", answer);
+        view.Button("Delete", ".action-buttons").Click();
+        view.Button(answer, ".sf-dialog-footer").Click();
 
         view.WaitForAssertion(() => Assert.Single(completions), Patience);
-        Assert.Equal(keys, string.Join(",", Products().Select(x => x.EntityIdentifier)));
+        Assert.Equal(keys, string.Join(",", Controllers.Stored("Products").Select(x => x.EntityIdentifier)));
         Assert.Equal(status, Text(state.Sbe.Data, "Status"));
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
     }
@@ -78,10 +74,10 @@ public class EditSaveDeleteTests : SampleContext
     public void ACancelledDeleteLeavesNoChangeForCancelToAskAbout()
     {
         var view = RenderView(EditState("Products", "2"), OnComplete);
-        view.ClickButton(".action-buttons", "Delete");
-        view.ClickButton(".sf-dialog-footer", "Cancel");
-        view.ClickButton(".action-buttons", "Edit");
-        view.ClickButton(".action-buttons", "Cancel");
+        view.Button("Delete", ".action-buttons").Click();
+        view.Button("Cancel", ".sf-dialog-footer").Click();
+        view.Button("Edit", ".action-buttons").Click();
+        view.Button("Cancel", ".action-buttons").Click();
 
         view.WaitForAssertion(() => Assert.Equal(2, completions.Count), Patience);
         Assert.Empty(view.FindAll(".sf-dialog-footer"));
@@ -91,8 +87,8 @@ public class EditSaveDeleteTests : SampleContext
     public void TheExampleLeavesADeletedRecordForTheListWithoutLoggingAnError()
     {
         var page = Render<Example.Components.Pages.Record>(p => p.Add(x => x.Controller, "Products").Add(x => x.Key, "2"));
-        page.WaitForAssertion(() => page.FindAll(".action-buttons button").Single(x => x.TextContent.Trim() == "Delete").Click(), Patience);
-        page.WaitForAssertion(() => page.FindAll(".sf-dialog-footer button").Single(x => x.TextContent.Trim() == "Delete").Click(), Patience);
+        page.Button("Delete", ".action-buttons").Click();
+        page.Button("Delete", ".sf-dialog-footer").Click();
 
         page.WaitForAssertion(() => Assert.Equal("http://localhost/", Services.GetRequiredService<NavigationManager>().Uri), Patience);
         Assert.DoesNotContain(Services.GetFakeLogCollector().GetSnapshot(), x => x.Level >= LogLevel.Error);
@@ -105,14 +101,14 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = EditState("Products", "1");
         var view = RenderView(state, OnComplete);
-        view.ClickButton(".action-buttons", "Edit");
+        view.Button("Edit", ".action-buttons").Click();
         view.Enter("Note", "Unsaved");
-        view.ClickButton(".action-buttons", "Cancel");
-        view.ClickButton(".sf-dialog-footer", answer);
+        view.Button("Cancel", ".action-buttons").Click();
+        view.Button(answer, ".sf-dialog-footer").Click();
 
         view.WaitForAssertion(() => Assert.Single(completions), Patience);
         Assert.Equal(note, Text(state.Sbe.Data, "Note"));
-        Assert.Equal("", Text(Products()[0], "Note"));
+        Assert.Equal("", Text(Controllers.Stored("Products")[0], "Note"));
     }
 
     [Theory]
@@ -122,21 +118,21 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = EditState("Products", "1");
         var view = RenderView(state);
-        view.ClickButton(".action-buttons", "Edit");
+        view.Button("Edit", ".action-buttons").Click();
         view.Enter("Note", "Kept");
-        view.ClickButton(".action-buttons", button);
+        view.Button(button, ".action-buttons").Click();
 
         view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode), Patience);
         Assert.True(state.EditMode);
         Assert.Null(state.Sbe.Data.KeyProperty.Value);
         Assert.Equal([name, note], new[] { "Name", "Note" }.Select(x => view.Field(x).QuerySelector("input")!.GetAttribute("value") ?? ""));
-        Assert.Equal("Kept", Text(Products()[0], "Note"));
+        Assert.Equal("Kept", Text(Controllers.Stored("Products")[0], "Note"));
 
         view.Enter("Name", "Second");
-        view.ClickButton(".action-buttons", "Save");
-        view.ClickButton(".sf-dialog-footer", "Add");
-        view.WaitForAssertion(() => Assert.Equal(3, Products().Count), Patience);
-        Assert.Equal(note, Text(Products()[2], "Note"));
+        view.Button("Save", ".action-buttons").Click();
+        view.Button("Add", ".sf-dialog-footer").Click();
+        view.WaitForAssertion(() => Assert.Equal(3, Controllers.Stored("Products").Count), Patience);
+        Assert.Equal(note, Text(Controllers.Stored("Products")[2], "Note"));
     }
 
     [Theory]
@@ -146,7 +142,7 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = EditState("Products", "1");
         var view = RenderView(state);
-        view.ClickButton(".action-buttons", "Edit");
+        view.Button("Edit", ".action-buttons").Click();
         view.Enter("Unit price", price);
         view.Enter("Quantity", quantity);
 
@@ -158,8 +154,8 @@ public class EditSaveDeleteTests : SampleContext
     {
         var state = EditState("Products", "1");
         var view = RenderView(state);
-        view.ClickButton(".action-buttons", "Edit");
-        view.ClickButton(".action-buttons", "Save and new");
+        view.Button("Edit", ".action-buttons").Click();
+        view.Button("Save and new", ".action-buttons").Click();
         view.WaitForAssertion(() => Assert.Equal(EditModes.AddNew, state.Sbe.Data.EditMode), Patience);
         view.Enter("Unit price", "2");
         view.Enter("Quantity", "4");

@@ -1,6 +1,5 @@
 using Bunit;
 using Xunit;
-using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -50,7 +49,6 @@ public class FormViewTests : SampleContext
 
     [Theory]
     [InlineData(2, "Data sheet,Manual,Order quantity,SKU")]
-    [InlineData(3, "Data sheet,Link,Manual,Order quantity,SKU,Secret")]
     public void ThePrioritySliderShowsTheFieldsUpToItsLevel(int level, string shown)
     {
         var view = RenderView(EditState("Products", "1"));

@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
 using Microsoft.AspNetCore.Builder;
@@ -20,8 +19,6 @@ public class InputTests : SampleContext
 
     private IBusinessEntity Data => state.Sbe.Data;
 
-    private IBusinessEntity Stored(string key = "1") => Controllers.GetSbeAsync(Controllers.GetController("Products"), key).Result.Data;
-
     /// <summary>Product 1 with every field shown, switched to edit mode by its Edit button.</summary>
     private void Edit(Action<SbeEditState> setUp = null)
     {
@@ -29,20 +26,16 @@ public class InputTests : SampleContext
         state.PeriorityState.Periority = 3;
         setUp?.Invoke(state);
         view = RenderView(state);
-        Button("Edit").Click();
+        view.Button("Edit").Click();
         view.WaitForAssertion(() => Assert.NotEmpty(view.FindAll(".input-wrapper")));
     }
-
-    private IElement Button(string text) => view.FindAll("button").First(x => x.TextContent.Trim() == text);
-
-    private IElement Field(string label) => view.FindAll(".sbep-container").First(x => x.QuerySelector(".label-inner .label")?.TextContent.Trim() == label);
 
     private IRenderedComponent<FileInput> FileField(string name) => view.FindComponents<FileInput>().Single(x => x.Instance.LabelBep.Name == name);
 
     private void Save()
     {
-        Button("Save").Click();
-        view.WaitForAssertion(() => Button("Update").Click());
+        view.Button("Save").Click();
+        view.Button("Update").Click();
         view.WaitForAssertion(() => Assert.False(state.EditMode));
     }
 
@@ -53,18 +46,18 @@ public class InputTests : SampleContext
     {
         Edit();
         string[] Rows() => view.FindAll(".lookup-table tbody tr").Select(x => x.TextContent).ToArray();
-        Field("Category").QuerySelector(".lookup-open").Click();
+        view.Field("Category").QuerySelector(".lookup-open").Click();
         view.WaitForAssertion(() => Assert.Equal(["Tools", "Garden"], Rows()));
         view.Find(".lookup-search").Input(search);
         view.WaitForAssertion(() => Assert.Equal([category], Rows()));
 
         view.Find(".lookup-table tbody tr").Click();
 
-        view.WaitForAssertion(() => Assert.Equal(category, Field("Category").QuerySelector("input").GetAttribute("value")));
+        view.WaitForAssertion(() => Assert.Equal(category, view.Field("Category").QuerySelector("input").GetAttribute("value")));
         Assert.Equal(key, Data.Property("CategoryId").Value);
         Assert.Equal(subCategory, Data.Property("SubCategoryId").Value);
         Assert.Equal(subCategory == null ? null : "Hammers", Data.Property("SubCategoryId").LookUpValue);
-        Field("Sub category").QuerySelector(".lookup-open").Click();
+        view.Field("Sub category").QuerySelector(".lookup-open").Click();
         view.WaitForAssertion(() => Assert.Equal(subCategories, Rows()));
     }
 
@@ -76,9 +69,9 @@ public class InputTests : SampleContext
         manual.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("New manual", "new.txt"));
         view.WaitForAssertion(() => Assert.Equal("new.txt", Data.Property("ManualName").Value));
         Save();
-        Assert.Equal("New manual"u8.ToArray(), Stored().Property("ManualData").Value);
+        Assert.Equal("New manual"u8.ToArray(), Controllers.Stored("Products", "1").Property("ManualData").Value);
 
-        Button("Edit").Click();
+        view.Button("Edit").Click();
         view.WaitForAssertion(() => manual.Find("button.btn-outline-dark").Click());
         view.WaitForAssertion(() => Assert.Null(Data.Property("ManualName").Value));
         Assert.Null(Data.Property("ManualData").Value);
@@ -102,7 +95,7 @@ public class InputTests : SampleContext
         Assert.False(FileField("SheetName").Instance.Uploading);
         var key = Data.Property("SheetKey").Value;
         Save();
-        Assert.Equal(("sheet.csv", key), (Stored().Property("SheetName").Value, Stored().Property("SheetKey").Value));
+        Assert.Equal(("sheet.csv", key), (Controllers.Stored("Products", "1").Property("SheetName").Value, Controllers.Stored("Products", "1").Property("SheetKey").Value));
         FileField("SheetName").Find("button.btn-secondary").Click();
         view.WaitForAssertion(() => Assert.Equal("a,b", view.Find(".sf-dialog .data-preview-text").TextContent), TimeSpan.FromSeconds(5));
         Directory.Delete(files, true);
@@ -112,17 +105,17 @@ public class InputTests : SampleContext
     public void RangeInputsStoreTheirStartAndEndProperties()
     {
         Edit();
-        Field("Available").QuerySelector(".sf-start-date").Change("2026-03-01");
-        Field("Available").QuerySelector(".sf-end-date").Change("2026-04-30");
-        Field("Order quantity").QuerySelector(".range-start").Change("7");
-        Field("Order quantity").QuerySelector(".range-end").Change("20");
-        view.WaitForAssertion(() => Assert.Equal("7 – 20", Field("Order quantity").QuerySelector(".range-text").TextContent));
-        Field("Order quantity").QuerySelector(".range-start").Change("30");
-        view.WaitForAssertion(() => Assert.Equal("20 – 20", Field("Order quantity").QuerySelector(".range-text").TextContent));
+        view.Field("Available").QuerySelector(".sf-start-date").Change("2026-03-01");
+        view.Field("Available").QuerySelector(".sf-end-date").Change("2026-04-30");
+        view.Field("Order quantity").QuerySelector(".range-start").Change("7");
+        view.Field("Order quantity").QuerySelector(".range-end").Change("20");
+        view.WaitForAssertion(() => Assert.Equal("7 – 20", view.Field("Order quantity").QuerySelector(".range-text").TextContent));
+        view.Field("Order quantity").QuerySelector(".range-start").Change("30");
+        view.WaitForAssertion(() => Assert.Equal("20 – 20", view.Field("Order quantity").QuerySelector(".range-text").TextContent));
 
         Save();
 
-        var stored = Stored();
+        var stored = Controllers.Stored("Products", "1");
         Assert.Equal(new DateTime(2026, 3, 1), stored.Property("AvailableFrom").Value);
         Assert.Equal(new DateTime(2026, 4, 30), stored.Property("AvailableTo").Value);
         Assert.Equal((20, 20), (stored.Property("MinQty").Value, stored.Property("MaxQty").Value));
@@ -132,12 +125,12 @@ public class InputTests : SampleContext
     public void AClearedStartDateIsStoredAsNoDateWithoutAMessage()
     {
         Edit();
-        Field("Available").QuerySelector(".sf-start-date").Input("");
+        view.Field("Available").QuerySelector(".sf-start-date").Input("");
 
         Save();
 
-        Assert.Null(Stored().Property("AvailableFrom").Value);
-        Assert.Equal("", Field("Available").QuerySelector(".error").TextContent.Trim());
+        Assert.Null(Controllers.Stored("Products", "1").Property("AvailableFrom").Value);
+        Assert.Equal("", view.Field("Available").QuerySelector(".error").TextContent.Trim());
     }
 
     [Theory]
@@ -147,34 +140,34 @@ public class InputTests : SampleContext
     {
         Edit();
         var old = Data.Property("Photo").Value;
-        var bytes = image ? (byte[])Stored("2").Property("Photo").Value : "not an image"u8.ToArray();
+        var bytes = image ? (byte[])Controllers.Stored("Products", "2").Property("Photo").Value : "not an image"u8.ToArray();
 
         view.FindComponent<ThumbnailInput>().FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(bytes, "photo.png"));
 
         view.WaitForAssertion(() =>
         {
             Assert.Equal(image ? bytes : old, Data.Property("Photo").Value);
-            Assert.Equal(!image, Field("Photo").TextContent.Contains("Photo is not a valid image"));
+            Assert.Equal(!image, view.Field("Photo").TextContent.Contains("Photo is not a valid image"));
         });
         Save();
-        Assert.DoesNotContain("not a valid image", Field("Photo").TextContent);
+        Assert.DoesNotContain("not a valid image", view.Field("Photo").TextContent);
     }
 
     [Fact]
     public void SaveShowsEveryInputsValidationMessageAndStops()
     {
         Edit(s => s.Sbe.Data.Property("ManualName").Required = true);
-        Field("Quantity").QuerySelector("input").Change("abc");
-        view.WaitForAssertion(() => Assert.Equal("Quantity must be a number", Field("Quantity").QuerySelector(".error").TextContent));
+        view.Field("Quantity").QuerySelector("input").Change("abc");
+        view.WaitForAssertion(() => Assert.Equal("Quantity must be a number", view.Field("Quantity").QuerySelector(".error").TextContent));
         FileField("ManualName").Find("button.btn-outline-dark").Click();
         FileField("SheetName").Instance.Uploading = true;
 
-        Button("Save").Click();
+        view.Button("Save").Click();
 
         view.WaitForAssertion(() => Assert.Equal("ManualData is Required!", FileField("ManualName").Find(".error").TextContent));
         Assert.Equal("SheetKey is Uploading", FileField("SheetName").Find(".error").TextContent);
-        Assert.Equal("Quantity must be a number", Field("Quantity").QuerySelector(".error").TextContent);
+        Assert.Equal("Quantity must be a number", view.Field("Quantity").QuerySelector(".error").TextContent);
         Assert.DoesNotContain("Do you confirm this update?", view.Markup);
-        Assert.Equal(3, Stored().Property("Quantity").Value);
+        Assert.Equal(3, Controllers.Stored("Products", "1").Property("Quantity").Value);
     }
 }

@@ -111,7 +111,7 @@ public class LayoutTests : SampleContext
     public void TheExampleShowsWhichMethodWasAskedForWhichRecord()
     {
         var page = Render<Example.Components.Pages.Record>(p => p.Add(x => x.Controller, "Products").Add(x => x.Key, "1"));
-        page.WaitForAssertion(() => page.FindAll(".action-buttons button").Single(x => x.TextContent == "Recalculate").Click());
+        page.Button("Recalculate", ".action-buttons").Click();
 
         page.WaitForAssertion(() => Assert.Equal("Recalculate requested for Claw hammer", page.Find(".method-request").TextContent));
     }
@@ -119,8 +119,7 @@ public class LayoutTests : SampleContext
     [Fact]
     public void ImageViewerShowsTheFirstImageAndThumbnailsOnlyForTwoOrMore()
     {
-        var bc = Controllers.GetController("Products");
-        var photos = new[] { "1", "2" }.Select(k => Controllers.GetSbeAsync(bc, k).Result.Data.Property("Photo")!).ToList();
+        var photos = new[] { "1", "2" }.Select(k => Controllers.Stored("Products", k).Property("Photo")!).ToList();
         var first = Convert.ToBase64String((byte[])photos[0].Value);
 
         var view = RenderView(EditState("Products", "1"));

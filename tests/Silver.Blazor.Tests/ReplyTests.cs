@@ -30,9 +30,6 @@ public class ReplyTests : SampleContext
         form.QuerySelectorAll("input")[1].Change(text);
     }
 
-    private List<IBusinessEntity> Stored() =>
-        Controllers.GetSbelAsync(Controllers.GetController("Comments"), []).Result.Select(x => x.Data).ToList();
-
     private static object[] Row(IBusinessEntity reply) =>
         new[] { "ProductId", "ParentId", "Author", "Text" }.Select(x => reply.Property(x).Value).ToArray();
 
@@ -45,7 +42,7 @@ public class ReplyTests : SampleContext
         Fill(view.Find(".reply-form"), "Bo", "Is it heavy?");
         view.Find(".tab-pane > .reply-container > .upsert-buttons > button").Click();
 
-        view.WaitForAssertion(() => Assert.Equal([1, null, "Bo", "Is it heavy?"], Row(Stored()[^1])));
+        view.WaitForAssertion(() => Assert.Equal([1, null, "Bo", "Is it heavy?"], Row(Controllers.Stored("Comments")[^1])));
         view.WaitForAssertion(() => Assert.Equal(2, Items().Count));
         Assert.Equal("Bo: Is it heavy?", Items()[1].QuerySelector(".reply-card")?.TextContent);
         Assert.All(view.FindAll(".reply-form input"), x => Assert.Equal("", x.GetAttribute("value")));
@@ -59,7 +56,7 @@ public class ReplyTests : SampleContext
         view.WaitForAssertion(() => Fill(Items()[0].QuerySelector(".be-view-inline-reply"), "Bo", "Thanks"));
         Click(Items()[0].QuerySelector(".be-view-inline-reply"), "Save");
 
-        view.WaitForAssertion(() => Assert.Equal([1, 1, "Bo", "Thanks"], Row(Stored()[^1])));
+        view.WaitForAssertion(() => Assert.Equal([1, 1, "Bo", "Thanks"], Row(Controllers.Stored("Comments")[^1])));
         view.WaitForAssertion(() => Assert.Equal(["Shop: Yes, hickory.", "Bo: Thanks"],
             Items()[0].QuerySelectorAll(".reply-inner > .reply-container > .reply-inner .reply-card").Select(x => x.TextContent)));
     }
@@ -78,11 +75,11 @@ public class ReplyTests : SampleContext
         Click(Items()[0], "Edit");
         view.WaitForAssertion(() => Fill(Items()[0], "Ada", "Is the handle oak?"));
         Click(Items()[0], "Save");
-        view.WaitForAssertion(() => Assert.Equal([1, null, "Ada", "Is the handle oak?"], Row(Stored()[0])));
+        view.WaitForAssertion(() => Assert.Equal([1, null, "Ada", "Is the handle oak?"], Row(Controllers.Stored("Comments")[0])));
         view.WaitForAssertion(() => Assert.Equal("Ada: Is the handle oak?", Items()[0].QuerySelector(".reply-card")?.TextContent));
 
         Click(Items()[0], "Delete");
-        view.WaitForAssertion(() => Assert.DoesNotContain(Stored(), x => x.EntityIdentifier == "1"));
+        view.WaitForAssertion(() => Assert.DoesNotContain(Controllers.Stored("Comments"), x => x.EntityIdentifier == "1"));
         view.WaitForAssertion(() => Assert.Empty(Items()));
     }
 }

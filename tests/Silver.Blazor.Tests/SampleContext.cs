@@ -1,3 +1,5 @@
+global using static Silver.Blazor.Tests.BeViewQueries;
+using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
 using Example;
@@ -8,6 +10,7 @@ using Microsoft.Extensions.Logging;
 using Silver.Application;
 using Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 using Silver.Blazor.ExtendedServices;
+using Silver.BusinessEntities;
 using Silver.Models.Template;
 using Silver.Services;
 using Syncfusion.Blazor.Popups;
@@ -86,5 +89,41 @@ public abstract class SampleContext : BunitContext
         {
             // A component's background load (ReplyView, grid tiles) may still open the database.
         }
+    }
+}
+
+/// <summary>Finds the fields and buttons of a rendered BEView by their visible text, and reads stored records.</summary>
+internal static class BeViewQueries
+{
+    /// <summary>How long a test waits for the renderer; generous, as parallel tests can starve the thread pool.</summary>
+    public static readonly TimeSpan Patience = TimeSpan.FromSeconds(5);
+
+    public static IElement Field(this IRenderedComponent<ContainerFragment> view, string label)
+        => view.Wait(() => view.FindAll(".sbep-container").FirstOrDefault(x => x.QuerySelector(".label .label")?.TextContent.Trim() == label));
+
+    public static string Value(this IRenderedComponent<ContainerFragment> view, string label)
+        => view.Field(label).QuerySelector(".value")!.TextContent.Trim();
+
+    public static void Enter(this IRenderedComponent<ContainerFragment> view, string label, string text)
+        => view.Wait(() => view.Field(label).QuerySelector("input")).Change(text);
+
+    public static string[] Labels(this IElement scope)
+        => scope.QuerySelectorAll(".sbep-container .label .label").Select(x => x.TextContent.Trim()).ToArray();
+
+    /// <summary>The first button with the text, within the scope (a selector) when one is given.</summary>
+    public static IElement Button<T>(this IRenderedComponent<T> view, string text, string scope = "") where T : IComponent
+        => view.Wait(() => view.FindAll(scope + " button").FirstOrDefault(x => x.TextContent.Trim() == text));
+
+    public static List<IBusinessEntity> Stored(this IControllerService controllers, string controller)
+        => controllers.GetSbelAsync(controllers.GetController(controller), []).GetAwaiter().GetResult().Select(x => x.Data).ToList();
+
+    public static IBusinessEntity Stored(this IControllerService controllers, string controller, string key)
+        => controllers.GetSbeAsync(controllers.GetController(controller), key).GetAwaiter().GetResult().Data;
+
+    private static IElement Wait<T>(this IRenderedComponent<T> view, Func<IElement?> find) where T : IComponent
+    {
+        IElement? found = null;
+        view.WaitForState(() => (found = find()) != null, Patience);
+        return found!;
     }
 }

@@ -1,8 +1,5 @@
-using AngleSharp.Dom;
 using Bunit;
-using Bunit.Rendering;
 using Xunit;
-using static Silver.Blazor.Tests.BeViewQueries;
 
 namespace Silver.Blazor.Tests;
 
@@ -58,34 +55,5 @@ public class ShowRecordTests : SampleContext
         var list = Render<Example.Components.Pages.Home>(p => p.Add(x => x.Controller, controller));
         list.WaitForAssertion(() => Assert.Equal(["Product overview"], list.FindAll("h2").Select(x => x.TextContent)), Patience);
         Assert.Equal(["Claw hammer", "Garden hose"], list.FindAll("li a").Select(x => x.TextContent));
-    }
-}
-
-/// <summary>Finds the fields and buttons of a rendered BEView by their visible text.</summary>
-internal static class BeViewQueries
-{
-    /// <summary>How long a test waits for the renderer; generous, as parallel tests can starve the thread pool.</summary>
-    public static readonly TimeSpan Patience = TimeSpan.FromSeconds(5);
-
-    public static IElement Field(this IRenderedComponent<ContainerFragment> view, string label)
-        => view.Wait(() => view.FindAll(".sbep-container").FirstOrDefault(x => x.QuerySelector(".label .label")?.TextContent.Trim() == label));
-
-    public static string Value(this IRenderedComponent<ContainerFragment> view, string label)
-        => view.Field(label).QuerySelector(".value")!.TextContent.Trim();
-
-    public static void Enter(this IRenderedComponent<ContainerFragment> view, string label, string text)
-        => view.Wait(() => view.Field(label).QuerySelector("input")).Change(text);
-
-    public static string[] Labels(this IElement scope)
-        => scope.QuerySelectorAll(".sbep-container .label .label").Select(x => x.TextContent.Trim()).ToArray();
-
-    public static void ClickButton(this IRenderedComponent<ContainerFragment> view, string scope, string text)
-        => view.Wait(() => view.FindAll(scope + " button").FirstOrDefault(x => x.TextContent.Trim() == text)).Click();
-
-    private static IElement Wait(this IRenderedComponent<ContainerFragment> view, Func<IElement?> find)
-    {
-        IElement? found = null;
-        view.WaitForState(() => (found = find()) != null, Patience);
-        return found!;
     }
 }

@@ -1,9 +1,6 @@
-using static Silver.Blazor.Tests.BeViewQueries;
-using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
 using Microsoft.Extensions.DependencyInjection;
-using Silver.BusinessEntities;
 using Silver.Core;
 using Silver.Models.Actions;
 using Silver.Services;
@@ -11,27 +8,6 @@ using Xunit;
 using Results = Silver.Core.SilverActionResult.SilverActionsResults;
 
 namespace Silver.Blazor.Tests;
-
-/// <summary>Finds the rendered buttons of the user actions and of the dialogs that answer them; reads stored values.</summary>
-internal static class ActionUi
-{
-    /// <summary>Waits for the check with room for a cold start; a passing check returns at once.</summary>
-    public static void Eventually(this IRenderedComponent<ContainerFragment> view, Action check)
-        => view.WaitForAssertion(check, TimeSpan.FromSeconds(5));
-
-    public static IElement Button(this IRenderedComponent<ContainerFragment> view, string text)
-    {
-        IElement? button = null;
-        view.Eventually(() => button = Assert.Single(view.FindAll("button"), b => b.TextContent.Trim() == text));
-        return button!;
-    }
-
-    public static object? Stored(this IControllerService controllers, string controller, string key, string property)
-        => controllers.GetSbeAsync(controllers.GetController(controller), key).GetAwaiter().GetResult().Data.Property(property)!.Value;
-
-    public static IEnumerable<string> Stored(this IControllerService controllers, string controller, Func<IBusinessEntity, string> row)
-        => controllers.GetSbelAsync(controllers.GetController(controller), []).GetAwaiter().GetResult().Select(sbe => row(sbe.Data));
-}
 
 public class UserActionTests : SampleContext
 {
@@ -59,14 +35,14 @@ public class UserActionTests : SampleContext
     public void ConditionsAreCheckedAgainWhenTheRecordChanges()
     {
         var view = RenderProduct("2");
-        view.Eventually(() => Assert.True(view.Button("Restock (slow)").HasAttribute("disabled")));
+        view.WaitForAssertion(() => Assert.True(view.Button("Restock (slow)").HasAttribute("disabled")), Patience);
 
         view.Button("Edit").Click();
         view.Enter("Quantity", "5");
         view.Button("Save").Click();
         view.Button("Update").Click();
 
-        view.Eventually(() => Assert.False(view.Button("Restock (slow)").HasAttribute("disabled")));
+        view.WaitForAssertion(() => Assert.False(view.Button("Restock (slow)").HasAttribute("disabled")), Patience);
     }
 
     [Fact]
@@ -75,11 +51,11 @@ public class UserActionTests : SampleContext
         var view = RenderProduct();
 
         view.Button("Greet").Click();
-        view.Eventually(() => Assert.Equal("Hello from Claw hammer", view.Find(".sf-dialog .modal-body").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Hello from Claw hammer", view.Find(".sf-dialog .modal-body").TextContent), Patience);
         Assert.Equal("Greeting", view.Find(".sf-dialog .modal-title").TextContent);
         view.Button("OK").Click();
 
-        view.Eventually(() => Assert.Equal(["product-greet"], done));
+        view.WaitForAssertion(() => Assert.Equal(["product-greet"], done), Patience);
         Assert.Empty(view.FindAll(".sf-dialog"));
     }
 
@@ -91,11 +67,11 @@ public class UserActionTests : SampleContext
         var view = RenderProduct();
 
         view.Button("Discount 10%").Click();
-        view.Eventually(() => Assert.Equal("Lower the price of Claw hammer by 10%?", view.Find(".sf-dialog .modal-body").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Lower the price of Claw hammer by 10%?", view.Find(".sf-dialog .modal-body").TextContent), Patience);
         view.Button(answer).Click();
 
-        view.Eventually(() => Assert.Single(done));
-        Assert.Equal(price, (double)Controllers.Stored("Products", "1", "UnitPrice")!, 6);
+        view.WaitForAssertion(() => Assert.Single(done), Patience);
+        Assert.Equal(price, (double)Controllers.Stored("Products", "1").Property("UnitPrice")!.Value!, 6);
     }
 
     [Fact]
@@ -104,11 +80,11 @@ public class UserActionTests : SampleContext
         var view = RenderProduct();
 
         view.Button("Write note").Click();
-        view.Eventually(() => view.Find(".input-action-field input").Input("Handle with care"));
+        view.WaitForAssertion(() => view.Find(".input-action-field input").Input("Handle with care"), Patience);
         view.Button("OK").Click();
 
-        view.Eventually(() => Assert.Single(done));
-        Assert.Equal("Handle with care", Controllers.Stored("Products", "1", "Note"));
+        view.WaitForAssertion(() => Assert.Single(done), Patience);
+        Assert.Equal("Handle with care", Controllers.Stored("Products", "1").Property("Note")!.Value);
     }
 
     [Theory]
@@ -122,7 +98,7 @@ public class UserActionTests : SampleContext
         var view = RenderView(state);
 
         view.Button("New quote").Click();
-        view.Eventually(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent));
+        view.WaitForAssertion(() => Assert.Equal("Quote", view.Find(".sf-dialog .control-title h3").TextContent), Patience);
         view.FindAll(".sf-dialog input.form-control")[0].Change("Hand saw");
         if (save)
         {
@@ -135,8 +111,8 @@ public class UserActionTests : SampleContext
             view.Button("Discard").Click();
         }
 
-        view.Eventually(() => Assert.Equal<Results?>(result, answer is { IsCompleted: true } done ? done.Result.Result : null));
-        Assert.Equal(new[] { "Claw hammer", "Hand saw" }[..quotes], Controllers.Stored("Quotes", q => q.DisplayText));
+        view.WaitForAssertion(() => Assert.Equal<Results?>(result, answer is { IsCompleted: true } done ? done.Result.Result : null), Patience);
+        Assert.Equal(new[] { "Claw hammer", "Hand saw" }[..quotes], Controllers.Stored("Quotes").Select(q => q.DisplayText));
         Assert.Empty(view.FindAll(".sf-dialog"));
     }
 
@@ -148,7 +124,7 @@ public class UserActionTests : SampleContext
 
         view.Button("Export").Click();
 
-        view.Eventually(() => js.VerifyInvoke("silverBlazor.downloadFileFromByteArray"));
+        view.WaitForAssertion(() => js.VerifyInvoke("silverBlazor.downloadFileFromByteArray"), Patience);
         var call = js.Invocations.Single();
         Assert.Equal("Claw hammer.txt", call.Arguments[0]);
         Assert.Equal("Product: Claw hammer\nQuantity: 3\nUnit price: 4.5", System.Text.Encoding.UTF8.GetString((byte[])call.Arguments[1]));
@@ -161,14 +137,14 @@ public class UserActionTests : SampleContext
         var view = RenderProduct();
 
         view.Button("Restock (slow)").Click();
-        view.Eventually(() => view.Find(".action-button-wrapper .spinner-border"));
+        view.WaitForAssertion(() => view.Find(".action-button-wrapper .spinner-border"), Patience);
         Assert.Single(queue.InQueueActions["demo"]);
         view.Find(".action-button-wrapper .fa-times.text-danger").ParentElement.Click();
 
-        view.Eventually(() => Assert.Empty(view.FindAll(".action-button-wrapper .spinner-border")));
+        view.WaitForAssertion(() => Assert.Empty(view.FindAll(".action-button-wrapper .spinner-border")), Patience);
         Assert.Equal(["product-restock"], done);
         Assert.Empty(queue.InQueueActions);
-        Assert.Equal(3, Controllers.Stored("Products", "1", "Quantity"));
+        Assert.Equal(3, Controllers.Stored("Products", "1").Property("Quantity")!.Value);
     }
 
     [Theory]
@@ -187,7 +163,7 @@ public class UserActionTests : SampleContext
         };
 
         Assert.Equal(result, (await actions.RunUserAction(Solution, action, EditState("Products", "1").Sbe.Data, Guid.Empty)).Result);
-        Assert.Equal(note, Controllers.Stored("Products", "1", "Note"));
+        Assert.Equal(note, Controllers.Stored("Products", "1").Property("Note")!.Value);
         Assert.Empty(Services.GetRequiredService<IActionQueueService>().InQueueActions);
         Assert.Equal(result == Results.Failed, Services.GetRequiredService<IUserService>().Notifications.Any(n => n.TypeOfNotification == INotification.NotificationType.Error));
     }
@@ -204,6 +180,6 @@ public class UserActionTests : SampleContext
 
         Assert.Same(run, await Task.WhenAny(run, Task.Delay(1000)));
         Assert.Equal(result, (await run).Result);
-        Assert.Equal(4.5, Controllers.Stored("Products", "1", "UnitPrice"));
+        Assert.Equal(4.5, Controllers.Stored("Products", "1").Property("UnitPrice")!.Value);
     }
 }

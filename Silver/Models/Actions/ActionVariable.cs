@@ -9,18 +9,14 @@ namespace Silver.Models.Actions
         {
             Name = name;
             Value = value;
-            Type = type;
         }
 
         public string Name { get; set; }
         public object Value { get; set; }
-        public ActionVariableTypes Type { get; set; }
     }
 
     public enum ActionVariableTypes
     {
-        BusinessEntityData,
-        String,
-        Number
+        BusinessEntityData
     }
 }

@@ -73,7 +73,7 @@ namespace Silver.Services.Implementation
                     }
                     var step = JsonSerializer.Deserialize<BaseAction>(JsonSerializer.Serialize(configuredStep));
                     step.LocalVariables.Add(new ActionVariable(step, EntityVariable, data, ActionVariableTypes.BusinessEntityData));
-                    var stepResult = await RunStep(solution, userAction, step, data, stateId, cts);
+                    var stepResult = await RunStep(userAction, step, data, stateId, cts);
                     if (stepResult != null)
                     {
                         return stepResult;
@@ -128,7 +128,7 @@ namespace Silver.Services.Implementation
         /// <summary>
         /// Runs one step; a result ends the run, null goes on to the next step.
         /// </summary>
-        private async Task<SilverActionResult?> RunStep(SilverSolution solution, UserAction userAction, BaseAction step, IBusinessEntity data, Guid stateId, CancellationTokenSource cts)
+        private async Task<SilverActionResult?> RunStep(UserAction userAction, BaseAction step, IBusinessEntity data, Guid stateId, CancellationTokenSource cts)
         {
             switch (step)
             {
@@ -150,10 +150,7 @@ namespace Silver.Services.Implementation
                     return await Store(data);
 
                 case UpdateEntityFormAction form:
-                    var controllerName = !string.IsNullOrEmpty(form.TargetController) ? form.TargetController
-                        : !string.IsNullOrEmpty(userAction.TargetController) ? userAction.TargetController
-                        : solution.BusinessControllers.FirstOrDefault(bc => bc.MainBusinessEntity == userAction.EntityName)?.Name;
-                    var controller = controllerService.GetController(controllerName);
+                    var controller = controllerService.GetController(userAction.TargetController);
                     var sbe = data.EditMode != EditModes.AddNew && data.Configuration.Name == controller.MainBusinessEntity.Data.Configuration.Name
                         ? await controllerService.GetSbeAsync(controller, data.EntityIdentifier)
                         : await controllerService.GetNewSbe(controller);

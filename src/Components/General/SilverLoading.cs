@@ -10,9 +10,7 @@ namespace Silver.Blazor.Components.General
     {
         public enum LoadingPosition
         {
-            Center,
-            Top,
-            Bottom
+            Center
         }
 
         [Parameter] public string Message { get; set; }

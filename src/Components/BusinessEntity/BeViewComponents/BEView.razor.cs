@@ -167,12 +167,13 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         // Captured before the upsert because saving can change the record's edit mode, and the
         // create-or-change choice below must use the mode from before the save.
         var editMode = SbeEditState.Sbe.Data.EditMode;
+        errors = new Core.Errors();
         // When UpdateOnConfirm is false nothing is written and no event action runs, yet edit mode
         // and the change flag are still reset below.
         if (SbeEditState.UpdateOnConfirm)
         {
             await controllerService.UpsertSbeAsync(SbeEditState.Sbe, SbeEditState.SuppressActionNotification, SbeEditState.SuppressActionError);
-            errors = [.. controllerService.Errors];
+            errors.AddRange(controllerService.Errors);
             // A refused save stays in edit mode with its changes.
             if (errors.Count > 0) return;
             // Create and change actions run only when the upsert left no errors in the controller
@@ -197,7 +198,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     {
         await Save();
         // A save that the store refused is not reported as saved; its errors stay in view.
-        if (errors is not { Count: > 0 }) await OnCompelete.InvokeAsync(@"saved");
+        if (errors.Count == 0) await OnCompelete.InvokeAsync(@"saved");
 
     }
 
@@ -222,7 +223,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         }
         await Save();
         // A refused save keeps the record and shows its errors.
-        if (errors is { Count: > 0 })
+        if (errors.Count > 0)
         {
             await InvokeAsync(StateHasChanged);
             return;
@@ -245,7 +246,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         }
         await Save();
         // A refused save keeps the record and shows its errors.
-        if (errors is { Count: > 0 })
+        if (errors.Count > 0)
         {
             await InvokeAsync(StateHasChanged);
             return;

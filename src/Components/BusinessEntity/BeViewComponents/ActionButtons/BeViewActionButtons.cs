@@ -48,17 +48,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
         private async Task EvaluateRights()
         {
             if (!ShowEditButtons) return;
-            try
-            {
-                var data = SbeEditState.Sbe.Data;
-                allowCreate = await methodEvaluator.EvaluateCreate(SbeEditState.SilverBc, data);
-                allowUpdate = await methodEvaluator.EvaluateUpdate(SbeEditState.SilverBc, data);
-                allowDelete = await methodEvaluator.EvaluateDelete(SbeEditState.SilverBc, data);
-            }
-            catch (Exception e)
-            {
-                ManageError(e);
-            }
+            var data = SbeEditState.Sbe.Data;
+            allowCreate = await methodEvaluator.EvaluateCreate(SbeEditState.SilverBc, data);
+            allowUpdate = await methodEvaluator.EvaluateUpdate(SbeEditState.SilverBc, data);
+            allowDelete = await methodEvaluator.EvaluateDelete(SbeEditState.SilverBc, data);
         }
 
         private void OnEditModeChange() => InvokeAsync(async () =>
