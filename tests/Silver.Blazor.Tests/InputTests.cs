@@ -91,13 +91,14 @@ public class InputTests : SampleContext
 
         FileField("SheetName").FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("a,b", "sheet.csv"));
 
-        view.WaitForAssertion(() => Assert.Equal("sheet.csv", Data.Property("SheetName").Value), TimeSpan.FromSeconds(5));
+        view.WaitForAssertion(() => Assert.Equal("sheet.csv", Data.Property("SheetName").Value), Patience);
         Assert.False(FileField("SheetName").Instance.Uploading);
         var key = Data.Property("SheetKey").Value;
         Save();
-        Assert.Equal(("sheet.csv", key), (Controllers.Stored("Products", "1").Property("SheetName").Value, Controllers.Stored("Products", "1").Property("SheetKey").Value));
+        var stored = Controllers.Stored("Products", "1");
+        Assert.Equal(("sheet.csv", key), (stored.Property("SheetName").Value, stored.Property("SheetKey").Value));
         FileField("SheetName").Find("button.btn-secondary").Click();
-        view.WaitForAssertion(() => Assert.Equal("a,b", view.Find(".sf-dialog .data-preview-text").TextContent), TimeSpan.FromSeconds(5));
+        view.WaitForAssertion(() => Assert.Equal("a,b", view.Find(".sf-dialog .data-preview-text").TextContent), Patience);
         Directory.Delete(files, true);
     }
 

@@ -25,12 +25,14 @@ namespace Silver.Blazor.Components.General
         [Parameter] public string Link { get; set; }
         [Parameter] public string Id { get; set; }
 
+        private string Extension => Path.GetExtension(FileName ?? "").ToLowerInvariant();
+
         protected override async Task OnParametersSetAsync()
         {
             if (Link == readLink) return;
             readLink = Link;
             linkData = null;
-            if (Data != null || !TextExtensions.Contains(Path.GetExtension(FileName ?? "").ToLowerInvariant())) return;
+            if (Data != null || !TextExtensions.Contains(Extension)) return;
             try
             {
                 linkData = await Http.GetByteArrayAsync(Navigation.ToAbsoluteUri(Link));
@@ -49,9 +51,10 @@ namespace Silver.Blazor.Components.General
             {
                 builder.AddAttribute(2, "id", "data-preview-" + Id);
             }
-            if ((Data ?? linkData) != null)
+            var data = Data ?? linkData;
+            if (data != null)
             {
-                BuildFromData(builder, Data ?? linkData);
+                BuildFromData(builder, data);
             }
             else if (!string.IsNullOrEmpty(Link))
             {
@@ -99,8 +102,7 @@ namespace Silver.Blazor.Components.General
 
         private void BuildFromLink(RenderTreeBuilder builder)
         {
-            var extension = Path.GetExtension(FileName ?? "").ToLowerInvariant();
-            if (ImageExtensions.Contains(extension))
+            if (ImageExtensions.Contains(Extension))
             {
                 builder.OpenElement(30, "img");
                 builder.AddAttribute(31, "class", "img-fluid");
@@ -108,7 +110,7 @@ namespace Silver.Blazor.Components.General
                 builder.AddAttribute(33, "src", Link);
                 builder.CloseElement();
             }
-            else if (FrameExtensions.Contains(extension))
+            else if (FrameExtensions.Contains(Extension))
             {
                 builder.OpenElement(34, "iframe");
                 builder.AddAttribute(35, "class", "data-preview-frame");

@@ -174,8 +174,6 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         {
             await controllerService.UpsertSbeAsync(SbeEditState.Sbe, SbeEditState.SuppressActionNotification, SbeEditState.SuppressActionError);
             errors.AddRange(controllerService.Errors);
-            // A refused save stays in edit mode with its changes.
-            if (errors.Count > 0) return;
             // Create and change actions run only when the upsert left no errors in the controller
             // service.
             if (controllerService.Errors.Count == 0)
@@ -188,6 +186,11 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
                 {
                     await actionService.RunEventAction(SbeEditState.Solution, SbeEditState.Sbe, EventActionType.OnChange);
                 }
+            }
+            else
+            {
+                // A refused save stays in edit mode with its changes.
+                return;
             }
         }
         SbeEditState.EditMode = false;
