@@ -71,6 +71,20 @@ public class EditSaveDeleteTests : SampleContext
     }
 
     [Fact]
+    public void ADeleteTheStoreRefusesKeepsTheRecordWithItsErrorAndRunsNoDeleteAction()
+    {
+        var state = EditState("Products", "2");
+        var view = RenderView(state, OnComplete);
+        Controllers.DeleteSbeAsync(Controllers.Stored("Products", "2")).GetAwaiter().GetResult();
+        view.Button("Delete", ".action-buttons").Click();
+        view.Button("Delete", ".sf-dialog-footer").Click();
+
+        view.WaitForAssertion(() => Assert.Contains("key 2", view.Find(".errors-component").TextContent), Patience);
+        Assert.Empty(completions);
+        Assert.Equal("Created", Text(state.Sbe.Data, "Status"));
+    }
+
+    [Fact]
     public void ACancelledDeleteLeavesNoChangeForCancelToAskAbout()
     {
         var view = RenderView(EditState("Products", "2"), OnComplete);

@@ -61,6 +61,30 @@ public class ReplyTests : SampleContext
             Items()[0].QuerySelectorAll(".reply-inner > .reply-container > .reply-inner .reply-card").Select(x => x.TextContent)));
     }
 
+    [Fact]
+    public void AReplyBeingWrittenIsKeptWhenThePageIsDrawnAgain()
+    {
+        var page = Render<Example.Components.Pages.Record>(p => p.Add(x => x.Controller, "Products").Add(x => x.Key, "1"));
+        page.WaitForAssertion(() => Fill(page.Find(".reply-form"), "Bo", "Draft"), Patience);
+        page.Button("Recalculate", ".action-buttons").Click();
+
+        page.WaitForAssertion(() => page.Find(".method-request"));
+        Assert.Equal(["Bo", "Draft"], page.FindAll(".reply-form input").Select(x => x.GetAttribute("value")));
+    }
+
+    [Fact]
+    public void AnEditTheStoreRefusesStaysInEditModeWithItsError()
+    {
+        ShowReplies();
+        Click(Items()[0], "Edit");
+        view.WaitForAssertion(() => Fill(Items()[0], "Ada", "Is the handle oak?"));
+        Controllers.DeleteSbeAsync(Controllers.Stored("Comments", "1")).GetAwaiter().GetResult();
+        Click(Items()[0], "Save");
+
+        view.WaitForAssertion(() => Assert.Contains("key 1", Items()[0].QuerySelector(".errors-component")?.TextContent));
+        Assert.Equal(["Save", "Cancel"], OwnButtons(Items()[0]));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

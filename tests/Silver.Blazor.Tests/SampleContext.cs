@@ -27,7 +27,7 @@ public abstract class SampleContext : BunitContext
     protected readonly IControllerService Controllers;
     private readonly string folder;
 
-    // Renders wait on the thread pool while background loads (replies, tiles) hold threads of it.
+    // Renders wait on the thread pool, which the test classes running in parallel share.
     static SampleContext() => ThreadPool.SetMinThreads(64, 64);
 
     protected SampleContext()

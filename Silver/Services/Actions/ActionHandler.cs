@@ -16,7 +16,7 @@ namespace Silver.Services
         public CancellationTokenSource Cancellation { get; set; }
 
         /// <summary>
-        /// Cancels inline and returns a completed task, so a caller that blocks on it (a component's Dispose) cannot deadlock.
+        /// Cancels inline and returns a completed task.
         /// </summary>
         public Task CancelAsync()
         {

@@ -279,9 +279,13 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     private async Task Delete()
     {
         var res = await controllerService.DeleteSbeAsync(SbeEditState.Sbe.Data);
+        errors = new Core.Errors();
+        errors.AddRange(controllerService.Errors);
         showConfirmation = false;
         await InvokeAsync(StateHasChanged);
-        // The delete action runs whatever the delete call returned; its result is not checked.
+        // A refused delete keeps the record in view with its errors; the delete action runs only
+        // after a delete.
+        if (res.Result != SilverActionResult.SilverActionsResults.Success) return;
         await actionService.RunEventAction(SbeEditState.Solution, SbeEditState.Sbe, EventActionType.OnDelete);
 
         await OnCompelete.InvokeAsync();

@@ -122,7 +122,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         public string Style { get; set; } = "form-control";
         private string GetFileLink()
         {
-            var link = LabelBep.Mapping.FileServerEndpoint + "/" + DataBep.ValueToString;
+            var link = LabelBep.Mapping.FileServerEndpoint + "/" + Uri.EscapeDataString(DataBep.ValueToString);
             return link;
         }
 
@@ -181,7 +181,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             }
             else
             {
-                navManager.NavigateTo(LabelBep.Mapping.FileServerEndpoint + @"\" + Value + "?fileName=" + LabelBep.ValueToString,false,false);
+                navManager.NavigateTo(LabelBep.Mapping.FileServerEndpoint + @"\" + Uri.EscapeDataString(Value.ToString()) + "?fileName=" + Uri.EscapeDataString(LabelBep.ValueToString),false,false);
             }
         }
 

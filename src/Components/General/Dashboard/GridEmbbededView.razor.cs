@@ -63,9 +63,9 @@ namespace Silver.Blazor.Components.General.Dashboard
             // while values resolve.
             isLoading = true;
             await InvokeAsync(StateHasChanged);
-            // The resolution runs off the renderer's context, so the final re-render goes back
-            // through InvokeAsync.
-            await Task.Run(async () => {
+            // The resolution runs on the renderer's context, so a second parameter set cannot
+            // write the fields at the same time.
+            await InvokeAsync(async () => {
 
                 title = GetParameterValue(GridEmbbededItem.Title);
                 css = GetParameterValue(GridEmbbededItem.Style.Class);

@@ -63,9 +63,9 @@ namespace Silver.Blazor.Components.General.Dashboard
             // during resolution.
             isLoading = true;
             await InvokeAsync(StateHasChanged);
-            // The work runs off the renderer's context, so the closing StateHasChanged is
-            // marshalled back through InvokeAsync.
-            await Task.Run(async ()=> {
+            // The work runs on the renderer's context, so a second parameter set cannot write the
+            // fields at the same time.
+            await InvokeAsync(async ()=> {
 
                 title = GetParameterValue(GridTextItem.Title);
                 css = GetParameterValue(GridTextItem.Style.Class);

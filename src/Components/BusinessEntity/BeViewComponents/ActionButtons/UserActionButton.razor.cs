@@ -14,7 +14,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 	/// Button for one configured user action. It shows a spinner while the action runs, offers
 	/// cancel when the action allows it, and is hidden in edit mode.
 	/// </summary>
-	public class UserActionButton : SilverSolutionComponentBase, IDisposable
+	public class UserActionButton : SilverSolutionComponentBase, IAsyncDisposable
 	{
 		[CascadingParameter(Name = "SbeEditState")] public SbeEditState SbeEditState { get; set; }
 		[Parameter] public UserAction UserAction { get; set; }
@@ -176,9 +176,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 		private string GetUserActionEditLink()
 		{
 			string uri = navManager.Uri;
-			// The current page URI is passed as returnurl so the graph editor can come back here.
-			// It is not URL-encoded, so any query string in it merges into this link.
-			string link = $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={uri}";
+			// The current page URI is passed, encoded, as returnurl so the graph editor can come back here.
+			string link = $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={Uri.EscapeDataString(uri)}";
 			return link;
 		}
 
@@ -205,11 +204,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 			await CheckIfActionIsRunning();
 		}
 
-		void IDisposable.Dispose()
+		async ValueTask IAsyncDisposable.DisposeAsync()
 		{
-			// SingleUser actions are cancelled when the button goes away, blocking synchronously
-			// because Dispose cannot await.
-			if (UserAction.ActionRunType == ActionRunType.SingleUser) { Cancel().GetAwaiter().GetResult(); }
+			// SingleUser actions are cancelled when the button goes away.
+			if (UserAction.ActionRunType == ActionRunType.SingleUser) { await Cancel(); }
 		}
 	}
 }

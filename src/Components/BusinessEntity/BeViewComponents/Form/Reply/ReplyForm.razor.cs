@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons;
+using Silver.Blazor.Components.General;
 using Silver.Blazor.ExtendedServices;
 using Silver.BusinessControllers;
 using Silver.BusinessEntities;
@@ -53,6 +54,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         bool allowDelete = false;
         bool allowEdit = false;
         bool allowReply = false;
+        Errors errors;
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
@@ -110,6 +112,9 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
             __builder.AddComponentParameter(27, "ShowUserActionButtons", true);
             __builder.CloseComponent();
             __builder.CloseElement();
+            __builder.OpenComponent<ErrorsComponent>(28);
+            __builder.AddComponentParameter(29, "Errors", errors);
+            __builder.CloseComponent();
         }
 
         protected override async Task OnParametersSetAsync()
@@ -150,11 +155,17 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         }
 
         /// <summary>
-        /// Edit mode is left whatever the update returns, since its result is not checked.
+        /// A refused update stays in edit mode and shows its errors.
         /// </summary>
         private async Task OnSave()
         {
-            await controllerService.UpdateSbeAsync(SbeEditState.Sbe.Data);
+            var res = await controllerService.UpdateSbeAsync(SbeEditState.Sbe.Data);
+            errors = new Errors();
+            errors.AddRange(controllerService.Errors);
+            if (res.Result != SilverActionResult.SilverActionsResults.Success)
+            {
+                return;
+            }
 
             SbeEditState.EditMode = false;
 

@@ -67,12 +67,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
                 {
                     return;
                 }
-                // LoadReplies is started but not awaited, so this task can finish before the
-                // replies arrive; LoadReplies triggers its own re-render.
-                await Task.Run(() => {
-                    LoadReplies();
-                });
-                
+                // LoadReplies triggers its own re-render once the replies arrive.
+                await LoadReplies();
             }
         }
         protected override async Task OnParametersSetAsync()
@@ -91,7 +87,11 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
                 {
                     allowReply = await methodEval.EvaluateCreate(SbeEditState.SilverBc, SbeEditState.Sbe.Data);
                 }
-                await InitiateReplySbe();
+                // A reply being written is kept when the view is drawn again.
+                if (replyEditState == null)
+                {
+                    await InitiateReplySbe();
+                }
             }
         }
 
