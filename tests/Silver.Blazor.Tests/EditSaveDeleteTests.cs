@@ -71,11 +71,11 @@ public class EditSaveDeleteTests : SampleContext
     }
 
     [Fact]
-    public void ADeleteTheStoreRefusesKeepsTheRecordWithItsErrorAndRunsNoDeleteAction()
+    public async Task ADeleteTheStoreRefusesKeepsTheRecordWithItsErrorAndRunsNoDeleteAction()
     {
         var state = EditState("Products", "2");
         var view = RenderView(state, OnComplete);
-        Controllers.DeleteSbeAsync(Controllers.Stored("Products", "2")).GetAwaiter().GetResult();
+        await Controllers.DeleteSbeAsync(Controllers.Stored("Products", "2"));
         view.Button("Delete", ".action-buttons").Click();
         view.Button("Delete", ".sf-dialog-footer").Click();
 

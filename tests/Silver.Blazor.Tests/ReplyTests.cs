@@ -73,12 +73,12 @@ public class ReplyTests : SampleContext
     }
 
     [Fact]
-    public void AnEditTheStoreRefusesStaysInEditModeWithItsError()
+    public async Task AnEditTheStoreRefusesStaysInEditModeWithItsError()
     {
         ShowReplies();
         Click(Items()[0], "Edit");
         view.WaitForAssertion(() => Fill(Items()[0], "Ada", "Is the handle oak?"));
-        Controllers.DeleteSbeAsync(Controllers.Stored("Comments", "1")).GetAwaiter().GetResult();
+        await Controllers.DeleteSbeAsync(Controllers.Stored("Comments", "1"));
         Click(Items()[0], "Save");
 
         view.WaitForAssertion(() => Assert.Contains("key 1", Items()[0].QuerySelector(".errors-component")?.TextContent));
