@@ -30,35 +30,35 @@ public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
     [Inject] IUserService userService { get; set; }
     private bool showPopup = false; // üîß Ensure popup stays closed initially
 
-    protected override void BuildRenderTree(RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // The button is rebuilt on every render, so it disappears as soon as no queued action
         // matches the scope.
         if (CheckQueuedActions())
         {
-            __builder.OpenElement(0, "button");
-            __builder.AddAttribute(1, "class", "btn btn-sm btn-success d-flex");
+            builder.OpenElement(0, "button");
+            builder.AddAttribute(1, "class", "btn btn-sm btn-success d-flex");
             // Only opens the dialog; closing goes through VisibleChanged or the dialog's OnClose
             // event.
-            __builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => showPopup = true));
-            __builder.AddAttribute(3, "title", "Action Queue");
-            __builder.AddMarkupContent(4, "<span class=\"ms-1 \"><i class=\"fas fa-tasks\"></i></span>\n        ");
-            __builder.AddMarkupContent(5, "<span class=\"ms-1 d-flex\"><div class=\"spinner-border spinner-border-sm\" role=\"status\"><span class=\"visually-hidden\">Loading...</span></div></span>");
-            __builder.CloseElement();
+            builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => showPopup = true));
+            builder.AddAttribute(3, "title", "Action Queue");
+            builder.AddMarkupContent(4, "<span class=\"ms-1 \"><i class=\"fas fa-tasks\"></i></span>\n        ");
+            builder.AddMarkupContent(5, "<span class=\"ms-1 d-flex\"><div class=\"spinner-border spinner-border-sm\" role=\"status\"><span class=\"visually-hidden\">Loading...</span></div></span>");
+            builder.CloseElement();
         }
 
         // The dialog is always in the render tree so its open state survives the button
         // disappearing.
-        __builder.OpenComponent<SfDialog>(6);
-        __builder.AddComponentParameter(7, "CloseOnEscape", true);
-        __builder.AddComponentParameter(8, "MinHeight", "700px");
-        __builder.AddComponentParameter(9, "IsModal", true);
-        __builder.AddComponentParameter(10, "ShowCloseIcon", true);
-        __builder.AddComponentParameter(11, "Visible", showPopup);
+        builder.OpenComponent<SfDialog>(6);
+        builder.AddComponentParameter(7, "CloseOnEscape", true);
+        builder.AddComponentParameter(8, "MinHeight", "700px");
+        builder.AddComponentParameter(9, "IsModal", true);
+        builder.AddComponentParameter(10, "ShowCloseIcon", true);
+        builder.AddComponentParameter(11, "Visible", showPopup);
         // Keeps showPopup in step when the dialog closes itself, for example on Escape or the
         // close icon.
-        __builder.AddComponentParameter(12, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => showPopup = value));
-        __builder.AddAttribute(13, "ChildContent", (RenderFragment)(dialogBuilder =>
+        builder.AddComponentParameter(12, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => showPopup = value));
+        builder.AddAttribute(13, "ChildContent", (RenderFragment)(dialogBuilder =>
         {
             dialogBuilder.OpenComponent<DialogTemplates>(14);
             dialogBuilder.AddAttribute(15, "Header", (RenderFragment)(headerBuilder =>
@@ -82,7 +82,7 @@ public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
             dialogBuilder.AddComponentParameter(25, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, () => showPopup = false));
             dialogBuilder.CloseComponent();
         }));
-        __builder.CloseComponent();
+        builder.CloseComponent();
     }
 
     protected override void OnInitialized()

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Silver.Blazor.ExtendedServices;
 using Silver.Configuration;
 using Silver.Services;
@@ -8,7 +9,7 @@ namespace Silver.Blazor.Components.User;
 
 public class UserActionQueueTable : SilverSolutionComponentBase, IDisposable
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Sequence numbers are constants per element and repeat inside the loops, as the
         // renderer's diffing expects.
@@ -16,89 +17,89 @@ public class UserActionQueueTable : SilverSolutionComponentBase, IDisposable
 
         if (queueUsers.Count > 0)
         {
-            __builder.AddMarkupContent(0, "<div style=\"font-size:x-large;font-weight:600\">\n        In queue actions :\n    </div>\n    ");
-            __builder.OpenElement(1, "div");
-            __builder.AddAttribute(2, "class", "d-flex justify-content-end mb-2");
-            __builder.OpenElement(3, "button");
-            __builder.AddAttribute(4, "class", "btn btn-sm btn-danger");
-            __builder.AddAttribute(5, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new Func<Task>(CancelAllActionHandlers)));
-            __builder.AddContent(6, "Cancel all");
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.AddMarkupContent(0, "<div style=\"font-size:x-large;font-weight:600\">\n        In queue actions :\n    </div>\n    ");
+            builder.OpenElement(1, "div");
+            builder.AddAttribute(2, "class", "d-flex justify-content-end mb-2");
+            builder.OpenElement(3, "button");
+            builder.AddAttribute(4, "class", "btn btn-sm btn-danger");
+            builder.AddAttribute(5, "onclick", EventCallback.Factory.Create(this, CancelAllActionHandlers));
+            builder.AddContent(6, "Cancel all");
+            builder.CloseElement();
+            builder.CloseElement();
 
             foreach (KeyValuePair<string, List<ActionHandler>> queueUser in queueUsers)
             {
-                __builder.OpenElement(7, "div");
-                __builder.AddAttribute(8, "class", "mt-3");
-                __builder.OpenElement(9, "div");
-                __builder.AddAttribute(10, "class", "mb-2");
-                __builder.OpenElement(11, "strong");
-                __builder.AddContent(12, queueUser.Key);
-                __builder.CloseElement();
-                __builder.CloseElement();
-                __builder.AddMarkupContent(13, "\n            ");
-                __builder.OpenElement(14, "table");
-                __builder.AddAttribute(15, "class", "table table-hover table-striped");
-                __builder.AddMarkupContent(16, "<thead><tr><th style=\" width:15%;\">Action Name</th>\n                    <th style=\" width:15%;\">User</th>\n                    <th style=\" width:20%;\">Starting Time</th>\n                    <th style=\" width:15%;\">BusinessEntity</th>\n                    <th style=\" width:30%;\">Display Label</th>\n                    <th style=\"text-align:center ; width:5%;\"></th></tr></thead>\n            ");
+                builder.OpenElement(7, "div");
+                builder.AddAttribute(8, "class", "mt-3");
+                builder.OpenElement(9, "div");
+                builder.AddAttribute(10, "class", "mb-2");
+                builder.OpenElement(11, "strong");
+                builder.AddContent(12, queueUser.Key);
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.AddMarkupContent(13, "\n            ");
+                builder.OpenElement(14, "table");
+                builder.AddAttribute(15, "class", "table table-hover table-striped");
+                builder.AddMarkupContent(16, "<thead><tr><th style=\" width:15%;\">Action Name</th>\n                    <th style=\" width:15%;\">User</th>\n                    <th style=\" width:20%;\">Starting Time</th>\n                    <th style=\" width:15%;\">BusinessEntity</th>\n                    <th style=\" width:30%;\">Display Label</th>\n                    <th style=\"text-align:center ; width:5%;\"></th></tr></thead>\n            ");
 
-                __builder.OpenElement(17, "tbody");
+                builder.OpenElement(17, "tbody");
                 foreach (var queueTask in queueUser.Value)
                 {
-                    __builder.OpenElement(18, "tr");
-                    __builder.OpenElement(19, "td");
-                    __builder.AddAttribute(20, "style", " width:15%;");
-                    __builder.AddContent(21, (queueTask.UserAction).Name);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(22, "\n\n                        ");
-                    __builder.OpenElement(23, "td");
-                    __builder.AddAttribute(24, "style", " width:15%;");
-                    __builder.AddContent(25, queueTask.User.CurrentUserName);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(26, "\n                        ");
-                    __builder.OpenElement(27, "td");
-                    __builder.AddAttribute(28, "style", " width:20%;");
-                    __builder.AddContent(29, queueTask.StartedAt);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(30, "\n                        ");
-                    __builder.OpenElement(31, "td");
-                    __builder.AddAttribute(32, "style", "width:15%;");
-                    __builder.AddContent(33, queueTask.UserAction.TargetController);
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(34, "\n                        ");
-                    __builder.OpenElement(35, "td");
-                    __builder.AddAttribute(36, "style", " width:30%;");
+                    builder.OpenElement(18, "tr");
+                    builder.OpenElement(19, "td");
+                    builder.AddAttribute(20, "style", " width:15%;");
+                    builder.AddContent(21, queueTask.UserAction.Name);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(22, "\n\n                        ");
+                    builder.OpenElement(23, "td");
+                    builder.AddAttribute(24, "style", " width:15%;");
+                    builder.AddContent(25, queueTask.User.CurrentUserName);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(26, "\n                        ");
+                    builder.OpenElement(27, "td");
+                    builder.AddAttribute(28, "style", " width:20%;");
+                    builder.AddContent(29, queueTask.StartedAt);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(30, "\n                        ");
+                    builder.OpenElement(31, "td");
+                    builder.AddAttribute(32, "style", "width:15%;");
+                    builder.AddContent(33, queueTask.UserAction.TargetController);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(34, "\n                        ");
+                    builder.OpenElement(35, "td");
+                    builder.AddAttribute(36, "style", " width:30%;");
                     // A null label leaves the cell empty, while an empty string still renders an
                     // empty div.
                     if (queueTask.DisplayLabel != null)
                     {
-                        __builder.OpenElement(37, "div");
-                        __builder.AddContent(38, queueTask.DisplayLabel);
-                        __builder.CloseElement();
+                        builder.OpenElement(37, "div");
+                        builder.AddContent(38, queueTask.DisplayLabel);
+                        builder.CloseElement();
                     }
-                    __builder.CloseElement();
-                    __builder.AddMarkupContent(39, "\n                        ");
-                    __builder.OpenElement(40, "td");
-                    __builder.AddAttribute(41, "style", "text-align:center ; width:5%;");
+                    builder.CloseElement();
+                    builder.AddMarkupContent(39, "\n                        ");
+                    builder.OpenElement(40, "td");
+                    builder.AddAttribute(41, "style", "text-align:center ; width:5%;");
                     // Rows whose action does not allow cancelling get an empty last cell, which
                     // keeps the column layout.
                     if (queueTask.UserAction.AllowCancel)
                     {
-                        __builder.OpenElement(42, "button");
-                        __builder.AddAttribute(43, "class", "btn btn-sm");
-                        __builder.AddAttribute(44, "style", "cursor:pointer");
+                        builder.OpenElement(42, "button");
+                        builder.AddAttribute(43, "class", "btn btn-sm");
+                        builder.AddAttribute(44, "style", "cursor:pointer");
                         // The lambda captures this row's handler, so each button cancels its own
                         // action.
-                        __builder.AddAttribute(45, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => CancelActionHandler(queueTask)));
-                        __builder.AddMarkupContent(46, "<i class=\"fas fa-times text-danger\"></i>");
-                        __builder.CloseElement();
+                        builder.AddAttribute(45, "onclick", EventCallback.Factory.Create(this, () => CancelActionHandler(queueTask)));
+                        builder.AddMarkupContent(46, "<i class=\"fas fa-times text-danger\"></i>");
+                        builder.CloseElement();
                     }
-                    __builder.CloseElement();
-                    __builder.CloseElement();
+                    builder.CloseElement();
+                    builder.CloseElement();
                 }
 
-                __builder.CloseElement();
-                __builder.CloseElement();
-                __builder.CloseElement();
+                builder.CloseElement();
+                builder.CloseElement();
+                builder.CloseElement();
             }
         }
     }

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Silver.Blazor.Components.BusinessEntity.Property;
 using Silver.Blazor.ExtendedServices;
 using Silver.BusinessControllers;
@@ -122,10 +123,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
             return images;
         }
 
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.ErrorsView>(0);
-            __builder.CloseComponent();
+            builder.OpenComponent<ErrorsView>(0);
+            builder.CloseComponent();
 
             // Fields are laid out only when neither a card nor a grid template applies, or when
             // editing; otherwise the template view takes over, so edit mode always gets the plain
@@ -142,14 +143,13 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
                             group item by item.Mapping.Label.HeaderText into g
                             select g).AsQueryable();
 
-                __builder.OpenElement(1, "div");
-                var __built_class_0 = "BeViewForm-container " + (getFormClass());
-                __builder.AddAttribute(2, "class", __built_class_0);
+                builder.OpenElement(1, "div");
+                builder.AddAttribute(2, "class", "BeViewForm-container " + getFormClass());
                 if (HasImage)
                 {
-                    __builder.OpenComponent<BeViewImageViewer>(31);
-                    __builder.AddComponentParameter(32, "ImageBeps", GetImages());
-                    __builder.CloseComponent();
+                    builder.OpenComponent<BeViewImageViewer>(31);
+                    builder.AddComponentParameter(32, "ImageBeps", GetImages());
+                    builder.CloseComponent();
                 }
                 // Sections are ordered by header text, so an empty header (which sorts first)
                 // places the headerless fields at the top.
@@ -157,16 +157,16 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
                 {
                     if (group.Key != "")
                     {
-                        __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.HeaderView>(3);
-                        __builder.AddComponentParameter(4, "Header", group.Key);
-                        __builder.CloseComponent();
+                        builder.OpenComponent<HeaderView>(3);
+                        builder.AddComponentParameter(4, "Header", group.Key);
+                        builder.CloseComponent();
                     }
 
-                    __builder.OpenElement(5, "div");
-                    __builder.AddAttribute(6, "class", "be-outer");
+                    builder.OpenElement(5, "div");
+                    builder.AddAttribute(6, "class", "be-outer");
 
-                    __builder.OpenElement(7, "div");
-                    __builder.AddAttribute(8, "class", "be-inner");
+                    builder.OpenElement(7, "div");
+                    builder.AddAttribute(8, "class", "be-inner");
 
                     // Within a section, fields follow their mapping's ordinal position, not their
                     // order in the property list.
@@ -179,83 +179,83 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
                         // lookup input, and this test wins over every check below it.
                         if (sbep.Mapping.Input.ControlType.Contains("CSSilver"))
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.LookupInput>(9);
-                            __builder.AddComponentParameter(10, "Sbep", sbep);
+                            builder.OpenComponent<LookupInput>(9);
+                            builder.AddComponentParameter(10, "Sbep", sbep);
                             // Each captured instance is handed to the edit state, which receives
                             // every rendered input of this kind through the setter.
-                            __builder.AddComponentReferenceCapture(11, (__value) =>
+                            builder.AddComponentReferenceCapture(11, (component) =>
                             {
-                                SbeEditState.AddToLookupInput = (Silver.Blazor.Components.BusinessEntity.Property.LookupInput)__value;
+                                SbeEditState.AddToLookupInput = (LookupInput)component;
                             });
-                            __builder.CloseComponent();
+                            builder.CloseComponent();
                         }
                         else if (sbep.Mapping.Input.ControlType == "SilverFileUploader" && sbep.Mapping.Input.ControlType != "Thumbnail")
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.FileInput>(12);
-                            __builder.AddComponentParameter(13, "LabelBep", sbep);
+                            builder.OpenComponent<FileInput>(12);
+                            builder.AddComponentParameter(13, "LabelBep", sbep);
                             // The uploader labels one property and stores its file in the property
                             // named by the mapping's data storage.
-                            __builder.AddComponentParameter(14, "DataBep", GetBep(sbep.Mapping.DataStorage));
-                            __builder.AddComponentReferenceCapture(15, (__value) =>
+                            builder.AddComponentParameter(14, "DataBep", GetBep(sbep.Mapping.DataStorage));
+                            builder.AddComponentReferenceCapture(15, (component) =>
                             {
-                                SbeEditState.AddToFileInput = (Silver.Blazor.Components.BusinessEntity.Property.FileInput)__value;
+                                SbeEditState.AddToFileInput = (FileInput)component;
                             });
-                            __builder.CloseComponent();
+                            builder.CloseComponent();
                         }
                         else if (sbep.Mapping.Input.ControlType == "SliderRange")
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.SilverSliderRange>(16);
-                            __builder.AddComponentParameter(17, "Sbep", sbep);
+                            builder.OpenComponent<SilverSliderRange>(16);
+                            builder.AddComponentParameter(17, "Sbep", sbep);
                             // The range control binds two properties: this one as the start and
                             // the one named by the range end mapping as the end.
-                            __builder.AddComponentParameter(18, "EndRangeSbep", GetBep(sbep.Mapping.RangeEndProperty));
-                            __builder.AddComponentReferenceCapture(19, (__value) =>
+                            builder.AddComponentParameter(18, "EndRangeSbep", GetBep(sbep.Mapping.RangeEndProperty));
+                            builder.AddComponentReferenceCapture(19, (component) =>
                             {
-                                SbeEditState.AddToSilverSliderRanges = (Silver.Blazor.Components.BusinessEntity.Property.SilverSliderRange)__value;
+                                SbeEditState.AddToSilverSliderRanges = (SilverSliderRange)component;
                             });
-                            __builder.CloseComponent();
+                            builder.CloseComponent();
                         }
                         else if (sbep.Mapping.Input.ControlType == "DateRangePicker")
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.SilverDateRangePicker>(20);
-                            __builder.AddComponentParameter(21, "Sbep", sbep);
-                            __builder.AddComponentParameter(22, "EndRangeSbep", GetBep(sbep.Mapping.RangeEndProperty));
-                            __builder.AddComponentReferenceCapture(23, (__value) =>
+                            builder.OpenComponent<SilverDateRangePicker>(20);
+                            builder.AddComponentParameter(21, "Sbep", sbep);
+                            builder.AddComponentParameter(22, "EndRangeSbep", GetBep(sbep.Mapping.RangeEndProperty));
+                            builder.AddComponentReferenceCapture(23, (component) =>
                             {
-                                SbeEditState.AddToDateRangePicker = (Silver.Blazor.Components.BusinessEntity.Property.SilverDateRangePicker)__value;
+                                SbeEditState.AddToDateRangePicker = (SilverDateRangePicker)component;
                             });
-                            __builder.CloseComponent();
+                            builder.CloseComponent();
                         }
                         else if (sbep.Mapping.Input.ControlType == "Thumbnail")
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.ThumbnailInput>(24);
-                            __builder.AddComponentParameter(25, "Sbe", SbeEditState.Sbe);
-                            __builder.AddComponentParameter(26, "Sbep", sbep);
-                            __builder.CloseComponent();
+                            builder.OpenComponent<ThumbnailInput>(24);
+                            builder.AddComponentParameter(25, "Sbe", SbeEditState.Sbe);
+                            builder.AddComponentParameter(26, "Sbep", sbep);
+                            builder.CloseComponent();
                         }
                         else
                         {
-                            __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.Property.SilverInput>(27);
-                            __builder.AddComponentParameter(28, "Sbep", sbep);
-                            __builder.AddComponentReferenceCapture(29, (__value) =>
+                            builder.OpenComponent<SilverInput>(27);
+                            builder.AddComponentParameter(28, "Sbep", sbep);
+                            builder.AddComponentReferenceCapture(29, (component) =>
                             {
-                                SbeEditState.AddInputToList = (Silver.Blazor.Components.BusinessEntity.Property.SilverInput)__value;
+                                SbeEditState.AddInputToList = (SilverInput)component;
                             });
-                            __builder.CloseComponent();
+                            builder.CloseComponent();
                         }
                     }
 
-                    __builder.CloseElement();
+                    builder.CloseElement();
 
-                    __builder.CloseElement();
+                    builder.CloseElement();
                 }
 
-                __builder.CloseElement();
+                builder.CloseElement();
             }
             else
             {
-                __builder.OpenComponent<Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.BeTemplateView>(30);
-                __builder.CloseComponent();
+                builder.OpenComponent<BeTemplateView>(30);
+                builder.CloseComponent();
             }
         }
     }

@@ -23,21 +23,21 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
         [Parameter]
         public Errors Errors { get; set; }
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // Skipping an empty list keeps an empty ul element out of the page.
             if (Errors != null && Errors.Count > 0)
             {
-                __builder.OpenElement(0, "ul");
-                __builder.AddAttribute(1, "class", "list-group");
+                builder.OpenElement(0, "ul");
+                builder.AddAttribute(1, "class", "list-group");
                 foreach (var error in Errors)
                 {
-                    __builder.OpenElement(2, "li");
-                    __builder.AddAttribute(3, "class", "list-group-item list-group-item-danger");
-                    __builder.AddContent(4, error.Message);
-                    __builder.CloseElement();
+                    builder.OpenElement(2, "li");
+                    builder.AddAttribute(3, "class", "list-group-item list-group-item-danger");
+                    builder.AddContent(4, error.Message);
+                    builder.CloseElement();
                 }
-                __builder.CloseElement();
+                builder.CloseElement();
             }
         }
     }

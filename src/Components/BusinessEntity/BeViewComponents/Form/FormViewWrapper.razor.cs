@@ -25,30 +25,30 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
         [Parameter]
         public RenderFragment Child { get; set; }
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // A layout mode not listed here renders nothing at all, not even the child content.
             switch (appState.FormView)
             {
                 case FormViewMode.Table:
                 case FormViewMode.Compact:
-                    __builder.OpenElement(0, "div");
-                    __builder.AddAttribute(1, "class", "table-wrapper");
-                    __builder.OpenElement(2, "table");
-                    __builder.AddAttribute(3, "class", "table-view");
-                    __builder.OpenElement(4, "tbody");
+                    builder.OpenElement(0, "div");
+                    builder.AddAttribute(1, "class", "table-wrapper");
+                    builder.OpenElement(2, "table");
+                    builder.AddAttribute(3, "class", "table-view");
+                    builder.OpenElement(4, "tbody");
                     // The child is placed inside the tbody, so in table layouts it is expected to
                     // produce table rows.
-                    __builder.AddContent(5, Child);
-                    __builder.CloseElement();
-                    __builder.CloseElement();
-                    __builder.CloseElement();
+                    builder.AddContent(5, Child);
+                    builder.CloseElement();
+                    builder.CloseElement();
+                    builder.CloseElement();
                     break;
                 case FormViewMode.List:
-                    __builder.OpenElement(6, "div");
-                    __builder.AddAttribute(7, "class", "form-wrapper");
-                    __builder.AddContent(8, Child);
-                    __builder.CloseElement();
+                    builder.OpenElement(6, "div");
+                    builder.AddAttribute(7, "class", "form-wrapper");
+                    builder.AddContent(8, Child);
+                    builder.CloseElement();
                     break;
             }
         }

@@ -15,15 +15,15 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
         [Inject]
         IAppState appState { get; set; }
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", "beview-form-header");
-            __builder.OpenElement(2, "div");
-            __builder.AddAttribute(3, "class", "Header");
-            __builder.AddContent(4, Header);
-            __builder.CloseElement();
-            __builder.CloseElement();
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "beview-form-header");
+            builder.OpenElement(2, "div");
+            builder.AddAttribute(3, "class", "Header");
+            builder.AddContent(4, Header);
+            builder.CloseElement();
+            builder.CloseElement();
         }
     }
 }

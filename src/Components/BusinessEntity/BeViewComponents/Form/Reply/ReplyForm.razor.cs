@@ -56,65 +56,65 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         bool allowReply = false;
         Errors errors;
 
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<BeViewForm>(0);
-            __builder.AddComponentReferenceCapture(1, (__value) =>
+            builder.OpenComponent<BeViewForm>(0);
+            builder.AddComponentReferenceCapture(1, (component) =>
             {
-                form = (BeViewForm)__value;
+                form = (BeViewForm)component;
             });
-            __builder.CloseComponent();
-            __builder.AddMarkupContent(2, "\n");
-            __builder.OpenElement(3, "div");
-            __builder.AddAttribute(4, "class", "upsert-buttons");
+            builder.CloseComponent();
+            builder.AddMarkupContent(2, "\n");
+            builder.OpenElement(3, "div");
+            builder.AddAttribute(4, "class", "upsert-buttons");
             if (SbeEditState.EditMode)
             {
-                __builder.OpenElement(5, "button");
-                __builder.AddAttribute(6, "class", "btn btn-primary");
-                __builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSave));
-                __builder.AddContent(8, "Save");
-                __builder.CloseElement();
-                __builder.AddMarkupContent(9, "\n        ");
-                __builder.OpenElement(10, "button");
-                __builder.AddAttribute(11, "class", "btn btn-primary");
-                __builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnCancel));
-                __builder.AddContent(13, "Cancel");
-                __builder.CloseElement();
+                builder.OpenElement(5, "button");
+                builder.AddAttribute(6, "class", "btn btn-primary");
+                builder.AddAttribute(7, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnSave));
+                builder.AddContent(8, "Save");
+                builder.CloseElement();
+                builder.AddMarkupContent(9, "\n        ");
+                builder.OpenElement(10, "button");
+                builder.AddAttribute(11, "class", "btn btn-primary");
+                builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnCancel));
+                builder.AddContent(13, "Cancel");
+                builder.CloseElement();
             }
             else
             {
                 if (allowEdit)
                 {
-                    __builder.OpenElement(14, "button");
-                    __builder.AddAttribute(15, "class", "btn btn-sm");
-                    __builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnEditClick));
-                    __builder.AddContent(17, "Edit");
-                    __builder.CloseElement();
+                    builder.OpenElement(14, "button");
+                    builder.AddAttribute(15, "class", "btn btn-sm");
+                    builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnEditClick));
+                    builder.AddContent(17, "Edit");
+                    builder.CloseElement();
                 }
                 if (allowDelete)
                 {
-                    __builder.OpenElement(18, "button");
-                    __builder.AddAttribute(19, "class", "btn btn-sm");
-                    __builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDeleteClick));
-                    __builder.AddContent(21, "Delete");
-                    __builder.CloseElement();
+                    builder.OpenElement(18, "button");
+                    builder.AddAttribute(19, "class", "btn btn-sm");
+                    builder.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnDeleteClick));
+                    builder.AddContent(21, "Delete");
+                    builder.CloseElement();
                 }
                 if (allowReply)
                 {
-                    __builder.OpenElement(22, "button");
-                    __builder.AddAttribute(23, "class", "btn btn-sm");
-                    __builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnReplyClick.InvokeAsync()));
-                    __builder.AddContent(25, "Reply");
-                    __builder.CloseElement();
+                    builder.OpenElement(22, "button");
+                    builder.AddAttribute(23, "class", "btn btn-sm");
+                    builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnReplyClick.InvokeAsync()));
+                    builder.AddContent(25, "Reply");
+                    builder.CloseElement();
                 }
             }
-            __builder.OpenComponent<BeViewActionButtons>(26);
-            __builder.AddComponentParameter(27, "ShowUserActionButtons", true);
-            __builder.CloseComponent();
-            __builder.CloseElement();
-            __builder.OpenComponent<ErrorsComponent>(28);
-            __builder.AddComponentParameter(29, "Errors", errors);
-            __builder.CloseComponent();
+            builder.OpenComponent<BeViewActionButtons>(26);
+            builder.AddComponentParameter(27, "ShowUserActionButtons", true);
+            builder.CloseComponent();
+            builder.CloseElement();
+            builder.OpenComponent<ErrorsComponent>(28);
+            builder.AddComponentParameter(29, "Errors", errors);
+            builder.CloseComponent();
         }
 
         protected override async Task OnParametersSetAsync()
