@@ -213,7 +213,7 @@ namespace Silver.Blazor.ExtendedServices
             silverJsHandler = serviceProvider.GetRequiredService<ISilverJsHandler>();
             UserActions = actionService.GetUserActions(solution, sbe.Configuration.Name);
             valueEvaluatorService = serviceProvider.GetRequiredService<IValueEvaluatorService>();
-            actionService.OnConfirmActionRequest += (async (AlertAction AlertAction, TaskCompletionSource<bool> taskCompletionSource, CancellationTokenSource ct) =>
+            actionService.OnConfirmActionRequest += (async (AlertAction alertAction, TaskCompletionSource<bool> taskCompletionSource, CancellationTokenSource ct) =>
             {
                 await RunUserInteraction(async () =>
                 {
@@ -223,10 +223,10 @@ namespace Silver.Blazor.ExtendedServices
                     {
                         Position = new PositionDataModel() { X = "center", Y = "center" },
 
-                        PrimaryButtonOptions = new DialogButtonOptions() { IconCss = AlertAction.ConfirmButtonStyle.Icon, Content = AlertAction.ConfirmButtonStyle.ButtonText }
+                        PrimaryButtonOptions = new DialogButtonOptions() { IconCss = alertAction.ConfirmButtonStyle.Icon, Content = alertAction.ConfirmButtonStyle.ButtonText }
                     };
                     bool result;
-                    if (AlertAction is ConfirmAction confirmAction)
+                    if (alertAction is ConfirmAction confirmAction)
                     {
                         opt.CancelButtonOptions = new DialogButtonOptions() { IconCss = confirmAction.DiscardButtonStyle.Icon, Content = confirmAction.DiscardButtonStyle.ButtonText };
                         // The short delay before the dialog opens also applies to the input and
@@ -234,13 +234,13 @@ namespace Silver.Blazor.ExtendedServices
                         await Task.Delay(100);
                         // Message and Title are read through .Result, which blocks until those
                         // tasks complete.
-                        result = await dialogService.ConfirmAsync(AlertAction.Message.Result.ToString(), AlertAction.Title.Result.ToString(), opt);
+                        result = await dialogService.ConfirmAsync(alertAction.Message.Result.ToString(), alertAction.Title.Result.ToString(), opt);
                     }
                     else
                     {
                         // A plain alert has no discard button, so the interaction is always
                         // reported as confirmed.
-                        await dialogService.AlertAsync(AlertAction.Message.Result.ToString(), AlertAction.Title.Result.ToString(), opt);
+                        await dialogService.AlertAsync(alertAction.Message.Result.ToString(), alertAction.Title.Result.ToString(), opt);
                         result = true;
                     }
                     taskCompletionSource.TrySetResult(result);
@@ -326,10 +326,10 @@ namespace Silver.Blazor.ExtendedServices
             if (SilverBc.MainBusinessEntity.ConfigurationMapping.DetailsPageLayout != null)
             {
                 ISolutionService solutionService = serviceProvider.GetRequiredService<ISolutionService>();
-                var V = solutionService.GetSolutionConfigurations(solution);
-                if (V.BusinessEntityGridLayouts != null)
+                var configurations = solutionService.GetSolutionConfigurations(solution);
+                if (configurations.BusinessEntityGridLayouts != null)
                 {
-                    SbeDetailsLayout = V.BusinessEntityGridLayouts.FirstOrDefault(x => x.Id == SilverBc.MainBusinessEntity.ConfigurationMapping.DetailsPageLayout && x.BusinessEntity == SilverBc.MainBusinessEntity.Configuration.BusinessEntityName);
+                    SbeDetailsLayout = configurations.BusinessEntityGridLayouts.FirstOrDefault(x => x.Id == SilverBc.MainBusinessEntity.ConfigurationMapping.DetailsPageLayout && x.BusinessEntity == SilverBc.MainBusinessEntity.Configuration.BusinessEntityName);
                 }
             }
 
@@ -356,16 +356,16 @@ namespace Silver.Blazor.ExtendedServices
                         action.LocalVariables.Add(new ActionVariable(action, "Local:" + sbe.Configuration.Name, sbe.Data, ActionVariableTypes.BusinessEntityData));
                         property.OnValueChange += new Action(() =>
                         {
-                            foreach (Silver.Models.EditModel.EventTrigger EventTrigger in subscriberEventTrigger)
+                            foreach (Silver.Models.EditModel.EventTrigger eventTrigger in subscriberEventTrigger)
                             {
                             // The target is looked up on every change, and the code below
                             // dereferences it without checking for null.
-                            BusinessEntityProperty? bep = sbe.Data.Property(EventTrigger.TargetName);
+                            BusinessEntityProperty? bep = sbe.Data.Property(eventTrigger.TargetName);
 
 
-                            if (EventTrigger.ValueType== "dynamic")
+                            if (eventTrigger.ValueType== "dynamic")
                                 {
-                                    string value = valueEvaluatorService.GetParameterValue(EventTrigger.DynamicValue, action);
+                                    string value = valueEvaluatorService.GetParameterValue(eventTrigger.DynamicValue, action);
                                     // The && binds tighter than ||, so any "float" property takes
                                     // this path, and TreatAsBoolean is checked only for "int".
                                     if (bep.Mapping.DataType == "float"

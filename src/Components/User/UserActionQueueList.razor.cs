@@ -28,7 +28,7 @@ public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
 
     [Inject] private IActionQueueService actionQueueService { get; set; }
     [Inject] IUserService userService { get; set; }
-    private bool showPopup = false; // üîß Ensure popup stays closed initially
+    private bool showPopup = false; // Ensure popup stays closed initially
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -155,19 +155,19 @@ public class UserActionQueueList : SilverSolutionComponentBase, IDisposable
                     if (!String.IsNullOrWhiteSpace(ControllerName))
                     {
                         if(ah.Value.Any(q => q.BusinessEntity != null && ActionHandlerScopeRegistry.IsInScope(q,
-                                        SbeEditState.Solution.Configuration.ID.ToString(), // üîπ Solution Context
-                                        ControllerName,   // üîπ Page Context
-                                       SbeEditState.Sbe.Configuration.Name)  // üîπ User Focus
+                                        SbeEditState.Solution.Configuration.ID.ToString(), // Solution Context
+                                        ControllerName,   // Page Context
+                                       SbeEditState.Sbe.Configuration.Name)  // User Focus
                                        ))
                         {
-                            return true; // üîπ Found an action in our current page context
+                            return true; // Found an action in our current page context
                         }
                     }
                     else
                     {
                         if(ah.Value.Any(q => q.BusinessEntity != null && q.BusinessEntity.Configuration.Name == SbeEditState.Sbe.Configuration.Name))
                         {
-                            return true; // üîπ Found an action in our current page context
+                            return true; // Found an action in our current page context
                         }
                     }
                 }

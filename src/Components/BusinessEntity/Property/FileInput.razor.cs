@@ -223,8 +223,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
             if (doc.RootElement.TryGetProperty("fileName", out var fileNameElement))
             {
-                var fileNm = fileNameElement.GetString();
-                LabelBep.Value = fileNm;
+                LabelBep.Value = fileNameElement.GetString();
             }
 
             Uploading = false;

@@ -168,8 +168,8 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         }
         private string? GetValue()
         {
-            string? tbt = Sbep.Mapping.Label.BarcodeSettings.Type;
-            if (tbt == "BarcodeType.Code39" || tbt == "BarcodeType.Code93")
+            string? barcodeType = Sbep.Mapping.Label.BarcodeSettings.Type;
+            if (barcodeType == "BarcodeType.Code39" || barcodeType == "BarcodeType.Code93")
             {
                 return this.Sbep.ValueToString.ToUpper();
             }

@@ -188,9 +188,9 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 {
                     // A value that DateTime.TryParse rejects keeps the previous picker date and
                     // only adds a message shown under the field.
-                    var isample = DateTime.TryParse(Sbep.ValueToString, out DateTime cDate);
+                    var parsed = DateTime.TryParse(Sbep.ValueToString, out DateTime cDate);
 
-                    if (isample == true)
+                    if (parsed)
                     {
                         dateTimeValue = cDate;
                         value = cDate;
@@ -204,9 +204,9 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 // non-null EndRangeSbep.
                 if (EndRangeSbep.Value != null)
                 {
-                    var isample = DateTime.TryParse(EndRangeSbep.ValueToString, out DateTime cDate);
+                    var parsed = DateTime.TryParse(EndRangeSbep.ValueToString, out DateTime cDate);
 
-                    if (isample == true)
+                    if (parsed)
                     {
                         endDateTime = cDate;
                         endValue = cDate;

@@ -19,7 +19,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 		[CascadingParameter(Name = "SbeEditState")] public SbeEditState SbeEditState { get; set; }
 		[Parameter] public UserAction UserAction { get; set; }
 
-		[Inject] private IActionQueueService actionQueingService { get; set; }
+		[Inject] private IActionQueueService actionQueueService { get; set; }
 		[Inject] IUserService userService { get; set; }
 		[Inject] NavigationManager navManager { get; set; }
 		[Inject] IActionService actionService { get; set; }
@@ -133,7 +133,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
 		private async Task CheckIfActionIsRunning()
 		{
-			var activeActions = await actionQueingService.GetUsersActiveActions(userService.GetLoggedInUser(), UserAction.ActionId, SbeEditState.Sbe.Data.KeyProperty.ValueToString);
+			var activeActions = await actionQueueService.GetUsersActiveActions(userService.GetLoggedInUser(), UserAction.ActionId, SbeEditState.Sbe.Data.KeyProperty.ValueToString);
 			// Direct actions never show the spinner, even when active queue entries exist for this
 			// user, action and entity key.
 			if(activeActions != null && activeActions.Count > 0 && UserAction.ActionRunType != ActionRunType.Direct)
@@ -183,7 +183,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
 		private async Task Cancel()
 		{
-			var activeActions = await actionQueingService.GetUsersActiveActions(userService.GetLoggedInUser(), UserAction.ActionId, SbeEditState.Sbe.Data.KeyProperty.ValueToString);
+			var activeActions = await actionQueueService.GetUsersActiveActions(userService.GetLoggedInUser(), UserAction.ActionId, SbeEditState.Sbe.Data.KeyProperty.ValueToString);
 			// Cancels every active instance this user has for this action and entity key, then
 			// asks the queue to drop completed tasks.
 			if (activeActions != null)
@@ -192,7 +192,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 				{
 					await action.CancelAsync();
 				}
-				await actionQueingService.CleanCompletedTasks();
+				await actionQueueService.CleanCompletedTasks();
 			}
 		}
 		private async Task CancelAndRefresh()

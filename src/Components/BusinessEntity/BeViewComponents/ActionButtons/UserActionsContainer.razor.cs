@@ -18,7 +18,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
 		[Parameter] public SilverBusinessController SBC { get; set; }
 		[Parameter] public SilverBusinessEntity SBE { get; set; }
-		[Inject] IServiceProvider servicerProvider { get; set; }
+		[Inject] IServiceProvider serviceProvider { get; set; }
 
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
@@ -31,7 +31,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 			// The new instance is not cascaded to any children.
 			if (SbeEditState == null && SBC != null && SBE != null)
 			{
-				SbeEditState = new SbeEditState(Solution, SBC, SBE,null, servicerProvider);
+				SbeEditState = new SbeEditState(Solution, SBC, SBE,null, serviceProvider);
 			}
 		}
 	}
