@@ -36,7 +36,7 @@ namespace Silver.Blazor.ExtendedServices
         public BeViewPeriorityState PeriorityState { get; set; } = null;
         private CancellationTokenSource cancelationTokenSource;
 
-        public Silver.Models.Template.BeCard Card { get; set; }
+        public BeCard Card { get; set; }
 
         /// <summary>
         /// Registration is by reference, so an input that re-renders and assigns itself again is
@@ -354,7 +354,7 @@ namespace Silver.Blazor.ExtendedServices
                         // The entity data is exposed to dynamic expressions as the local variable
                         // "Local:" plus the configuration name.
                         action.LocalVariables.Add(new ActionVariable(action, "Local:" + sbe.Configuration.Name, sbe.Data, ActionVariableTypes.BusinessEntityData));
-                        property.OnValueChange += new Action(() =>
+                        property.OnValueChange += () =>
                         {
                             foreach (Silver.Models.EditModel.EventTrigger eventTrigger in subscriberEventTrigger)
                             {
@@ -431,7 +431,7 @@ namespace Silver.Blazor.ExtendedServices
                                     }
                                 }
                             }
-                        });
+                        };
                     }
 
                 }

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using Silver.Blazor.ExtendedServices;
 using Silver.BusinessControllers;
 using Silver.BusinessEntities;
 using Silver.Configuration;
@@ -27,28 +28,28 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     [Inject] private IServiceProvider serviceProvider { get; set; }
     [Inject] private IActionService actionService { get; set; }
     [Inject] private IUserService userService { get; set; }
-    [Inject] private Blazor.ExtendedServices.IInteractiveAuthorizationOperations AuthorizationOperations { get; set; }
+    [Inject] private IInteractiveAuthorizationOperations AuthorizationOperations { get; set; }
     [Inject] private IControllerService controllerService { get; set; }
-    [CascadingParameter(Name ="SbeEditState")] public ExtendedServices.SbeEditState? SbeEditState { get; set; }
+    [CascadingParameter(Name ="SbeEditState")] public SbeEditState? SbeEditState { get; set; }
     private string confirmationMessage = "";
     private string confirmationTitle = "";
     private string confirmationOkMessage = "";
     private string confirmationCancelMessage = "Cancel";
     private bool showConfirmation = false;
     private ConfirmationType confirmationType;
-    public Core.Errors errors { get; set; }
+    public Errors errors { get; set; }
     private bool IsLoading = true;
 
     private SilverCopyAction SelectedCopyAction { get; set; }
     private SilverBusinessController SelectedCopyActionBC { get; set; }
     private SilverBusinessEntity SelectedCopyActionSbe { get; set; }
 
-    public ExtendedServices.SbeEditState CopyActionEditState { get; set; }
+    public SbeEditState CopyActionEditState { get; set; }
 
     [Parameter]
     public EventCallback<string> OnCompelete {get;set;}
     
-    private ExtendedServices.SbeEditState? subscribedEditState;
+    private SbeEditState? subscribedEditState;
 
     protected override void OnParametersSet()
     {
@@ -167,7 +168,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
         // Captured before the upsert because saving can change the record's edit mode, and the
         // create-or-change choice below must use the mode from before the save.
         var editMode = SbeEditState.Sbe.Data.EditMode;
-        errors = new Core.Errors();
+        errors = new Errors();
         // When UpdateOnConfirm is false nothing is written and no event action runs, yet edit mode
         // and the change flag are still reset below.
         if (SbeEditState.UpdateOnConfirm)
@@ -279,7 +280,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
     private async Task Delete()
     {
         var res = await controllerService.DeleteSbeAsync(SbeEditState.Sbe.Data);
-        errors = new Core.Errors();
+        errors = new Errors();
         errors.AddRange(controllerService.Errors);
         showConfirmation = false;
         await InvokeAsync(StateHasChanged);
@@ -333,7 +334,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
                 {
                     Title = "Copy Action failed!",
                     Message = "Transformation is not configured properly. please check the configuration",
-                    TypeOfNotification = Core.INotification.NotificationType.Warning
+                    TypeOfNotification = INotification.NotificationType.Warning
                 });
                 continue;
             }
@@ -367,7 +368,7 @@ public partial class BEView: SilverSolutionComponentBase, IDisposable
             }
         }
 
-        CopyActionEditState = new ExtendedServices.SbeEditState(SbeEditState.Solution, SelectedCopyActionBC, SelectedCopyActionSbe, beCardTemplate, serviceProvider);
+        CopyActionEditState = new SbeEditState(SbeEditState.Solution, SelectedCopyActionBC, SelectedCopyActionSbe, beCardTemplate, serviceProvider);
         CopyActionEditState.EditMode = true;
         InvokeAsync(StateHasChanged);
     }

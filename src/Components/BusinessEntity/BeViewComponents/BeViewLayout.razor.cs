@@ -13,6 +13,7 @@ using Syncfusion.Blazor;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
+using static Silver.Models.Template.CardButton;
 
 namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents;
 
@@ -41,33 +42,33 @@ public partial class BeViewLayout : SilverSolutionComponentBase
         }
     }
     
-    private void HandleButtonClick(Silver.Models.Template.CardButton.BeViewButtonMode mode)
+    private void HandleButtonClick(BeViewButtonMode mode)
     {
         switch (mode)
         {
             // Restoring a deleted record puts the view back into edit mode and marks the record as
             // changed.
-            case Models.Template.CardButton.BeViewButtonMode.RestoreFromDelete:
+            case BeViewButtonMode.RestoreFromDelete:
                 SbeEditState.EditMode = true;
                 SbeEditState.SetSbeChange(true);
                 break;
-            case Models.Template.CardButton.BeViewButtonMode.Cancel:
+            case BeViewButtonMode.Cancel:
                 SbeEditState.ClickCancel();
                 break;
-            case Silver.Models.Template.CardButton.BeViewButtonMode.Delete:
+            case BeViewButtonMode.Delete:
                 SbeEditState.NotifyOnDelete();
                 break;
             // Save and GoToMainPageOnSave raise the same save notification, and SaveAndNewCopy and
             // DraftCopy share the copy notification.
-            case Models.Template.CardButton.BeViewButtonMode.Save:
-            case Silver.Models.Template.CardButton.BeViewButtonMode.GoToMainPageOnSave:
+            case BeViewButtonMode.Save:
+            case BeViewButtonMode.GoToMainPageOnSave:
                 SbeEditState.NotifyOnSave();
                 break;
-            case Models.Template.CardButton.BeViewButtonMode.SaveAndNewCopy:
-            case Models.Template.CardButton.BeViewButtonMode.DraftCopy:
+            case BeViewButtonMode.SaveAndNewCopy:
+            case BeViewButtonMode.DraftCopy:
                 SbeEditState.NotifyOnSaveAndCopy();
                 break;
-            case Models.Template.CardButton.BeViewButtonMode.SaveAndNew:
+            case BeViewButtonMode.SaveAndNew:
                 SbeEditState.NotifyOnSaveAndNew();
                 break;
         }
