@@ -93,7 +93,7 @@ namespace Silver.Blazor.Components.General
             // matches answers.
             if (userActionID != UserActionId) { return; }
             taskCompletion = taskCompletionSource;
-            var silverBc = (request.Parameters["SilverBusinessController"] as SilverBusinessController);
+            var silverBc = request.Parameters["SilverBusinessController"] as SilverBusinessController;
             var sbe = request.Parameters["SilverBusinessEntity"] as SilverBusinessEntity;
             var applyEntity = request.Parameters["IEntityFormAction"] as IEntityFormAction;
             BeCard beCard = null;
@@ -109,10 +109,10 @@ namespace Silver.Blazor.Components.General
             FormEditState.UpdateOnConfirm = applyEntity.UpsertOnConfirm;
             // Only actions that also implement IEntityAction carry the notification and error
             // suppression flags.
-            if (applyEntity as IEntityAction != null)
+            if (applyEntity is IEntityAction entityAction)
             {
-                FormEditState.SuppressActionNotification = (applyEntity as IEntityAction).SuppressNotification;
-                FormEditState.SuppressActionError = (applyEntity as IEntityAction).SuppressError;
+                FormEditState.SuppressActionNotification = entityAction.SuppressNotification;
+                FormEditState.SuppressActionError = entityAction.SuppressError;
             }
             FormEditState.EditMode = true;
             ShowDialog = true;

@@ -122,8 +122,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         public string Style { get; set; } = "form-control";
         private string GetFileLink()
         {
-            var link = LabelBep.Mapping.FileServerEndpoint + "/" + Uri.EscapeDataString(DataBep.ValueToString);
-            return link;
+            return LabelBep.Mapping.FileServerEndpoint + "/" + Uri.EscapeDataString(DataBep.ValueToString);
         }
 
         public bool Validate()

@@ -101,9 +101,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
 
         public async Task ThisIsClicked(DataRow row)
         {
-            var res =  KeyValuePair.Create<string, string>(row[KeyColumnName].ToString()!, row[ValueColumnName].ToString()!);
-            
-            await OnItemSelection.InvokeAsync(res);
+            await OnItemSelection.InvokeAsync(KeyValuePair.Create(row[KeyColumnName].ToString()!, row[ValueColumnName].ToString()!));
 
         }
         /// <summary>
@@ -115,8 +113,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         {
             foreach (var cell in row.ItemArray)
             {
-                bool res = SearchTermIsInColumn(cell);
-                if (res)
+                if (SearchTermIsInColumn(cell))
                     return true;
             }
             return false;

@@ -124,21 +124,19 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                     valueBuilder.AddComponentParameter(33, "Value", Sbep.ValueToString);
                     valueBuilder.AddAttribute(34, "ChildContent", (RenderFragment)(qrBuilder =>
                     {
-                        var qrSettings = Sbep.Mapping.Label.BarcodeSettings;
-
                         qrBuilder.OpenComponent<QRCodeGeneratorDisplayText>(35);
-                        qrBuilder.AddComponentParameter(36, "Visibility", qrSettings.ShowText);
+                        qrBuilder.AddComponentParameter(36, "Visibility", settings.ShowText);
                         qrBuilder.CloseComponent();
 
-                        if (!string.IsNullOrEmpty(qrSettings.LogoUrl))
+                        if (!string.IsNullOrEmpty(settings.LogoUrl))
                         {
                             qrBuilder.OpenComponent<QRCodeLogo>(37);
-                            qrBuilder.AddComponentParameter(38, "ImageSource", qrSettings.LogoUrl);
+                            qrBuilder.AddComponentParameter(38, "ImageSource", settings.LogoUrl);
                             qrBuilder.CloseComponent();
                         }
 
                         qrBuilder.OpenComponent<QRCodeGeneratorDisplayText>(39);
-                        qrBuilder.AddComponentParameter(40, "Visibility", qrSettings.ShowText);
+                        qrBuilder.AddComponentParameter(40, "Visibility", settings.ShowText);
                         qrBuilder.CloseComponent();
                     }));
                     valueBuilder.CloseComponent();

@@ -68,12 +68,11 @@ public class GenericGridItemWrapper : SilverSolutionComponentBase
     /// </summary>
     private string GetParameterValue(string value)
     {
-        var result = valEvaluator.GetParameterValue(new SilverParameter()
+        return valEvaluator.GetParameterValue(new SilverParameter()
         {
             Value = value,
             ParameterType = SilverParameterType.String
         }, SbeEditState.Sbe.Data);
-        return result;
 
 
     }

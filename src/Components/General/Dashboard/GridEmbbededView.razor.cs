@@ -32,7 +32,7 @@ namespace Silver.Blazor.Components.General.Dashboard
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<GridItemWrapper>(0);
-            builder.AddComponentParameter(1, "BaseItem", (GridBaseItem)GridEmbbededItem);
+            builder.AddComponentParameter(1, "BaseItem", GridEmbbededItem);
             builder.AddComponentParameter(2, "CssClass", css);
             builder.AddComponentParameter(3, "Title", title);
             builder.AddAttribute(4, "ChildContent", (RenderFragment)(childBuilder =>

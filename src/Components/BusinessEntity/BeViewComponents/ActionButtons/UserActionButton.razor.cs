@@ -155,9 +155,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
 		private async Task RunAction()
 		{
-			bool canRun = false;
-			// canRun is true for every run type except Direct; the MultiUser test adds nothing.
-			if (UserAction.ActionRunType == ActionRunType.MultiUser || UserAction.ActionRunType != ActionRunType.Direct) { canRun = true; }
+			bool canRun = UserAction.ActionRunType != ActionRunType.Direct;
 			if (canRun)
 			{
 				SpinnerVisible = true; 
@@ -175,10 +173,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.ActionButtons
 
 		private string GetUserActionEditLink()
 		{
-			string uri = navManager.Uri;
 			// The current page URI is passed, encoded, as returnurl so the graph editor can come back here.
-			string link = $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={Uri.EscapeDataString(uri)}";
-			return link;
+			return $"/graphEditor/{SbeEditState.Solution.Configuration.ID}/{UserAction.ActionId}?returnurl={Uri.EscapeDataString(navManager.Uri)}";
 		}
 
 		private async Task Cancel()

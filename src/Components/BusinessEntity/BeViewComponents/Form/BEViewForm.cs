@@ -111,16 +111,12 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
 
         private BusinessEntityProperty GetBep(string propertyName)
         {
-            var bep =  SbeEditState.Sbe.Data.Property(propertyName);
-            
-            return bep;
+            return SbeEditState.Sbe.Data.Property(propertyName);
         }
 
         private List<BusinessEntityProperty> GetImages()
         {
-            var images = SbeEditState.Sbe.Data.Properties.Where(x => x.Mapping.DataType == "oledbimage" && x.Mapping.Input.ControlType == "Thumbnail").ToList();
-
-            return images;
+            return SbeEditState.Sbe.Data.Properties.Where(x => x.Mapping.DataType == "oledbimage" && x.Mapping.Input.ControlType == "Thumbnail").ToList();
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -139,9 +135,8 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form
                 var businessEntityPropertySequence = from p in SbeEditState.Sbe.Data.Properties where p.IsVisible(SbeEditState.Sbe.Data, SbeEditState.PeriorityState.Periority, SbeEditState.PeriorityState.RequiredOnly) select p;
                 // Fields sharing a header text form one section; fields with an empty header fall
                 // into a single group rendered without a header.
-                var form = (from item in businessEntityPropertySequence
-                            group item by item.Mapping.Label.HeaderText into g
-                            select g).AsQueryable();
+                var form = from item in businessEntityPropertySequence
+                           group item by item.Mapping.Label.HeaderText;
 
                 builder.OpenElement(1, "div");
                 builder.AddAttribute(2, "class", "BeViewForm-container " + getFormClass());

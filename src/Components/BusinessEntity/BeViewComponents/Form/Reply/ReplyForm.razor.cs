@@ -144,12 +144,10 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
                 return;
             }
 
-            var sbe = entity.Value;
-
             // Edit mode is switched off before the record is swapped, and the form is reloaded
             // last so it renders the fetched data in view mode.
             SbeEditState.EditMode = false;
-            SbeEditState.Sbe = sbe;
+            SbeEditState.Sbe = entity.Value;
 
             await form.Reload();
         }

@@ -175,8 +175,7 @@ namespace Silver.Blazor.Components.BusinessEntity.BeViewComponents.Form.Reply
         /// </summary>
         async Task InitiateReplySbe()
         {
-            var isMain = isMainSbe();
-            if (isMain)
+            if (isMainSbe())
             {
                 var sbc = controllerService.GetController(replyConfiguration.ControllerName);
                 var newReply = await AuthorizationOperations.RunAsync(async () => await controllerService.GetNewSbe(sbc));
