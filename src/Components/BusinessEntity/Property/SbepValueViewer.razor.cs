@@ -198,7 +198,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
         }
         private bool isBooleanTrue(object? val)
         {
-            return Sbep.Value != null && (Sbep.Value.ToString() == "1" || Sbep.Value.ToString().ToLower() == "true");
+            return val != null && (val.ToString() == "1" || val.ToString().ToLower() == "true");
         }
     }
 }

@@ -188,12 +188,12 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 {
                     // A value that DateTime.TryParse rejects keeps the previous picker date and
                     // only adds a message shown under the field.
-                    var parsed = DateTime.TryParse(Sbep.ValueToString, out DateTime cDate);
+                    var parsed = DateTime.TryParse(Sbep.ValueToString, out DateTime date);
 
                     if (parsed)
                     {
-                        dateTimeValue = cDate;
-                        value = cDate;
+                        dateTimeValue = date;
+                        value = date;
                     }
                     else
                     {
@@ -204,12 +204,12 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
                 // non-null EndRangeSbep.
                 if (EndRangeSbep.Value != null)
                 {
-                    var parsed = DateTime.TryParse(EndRangeSbep.ValueToString, out DateTime cDate);
+                    var parsed = DateTime.TryParse(EndRangeSbep.ValueToString, out DateTime date);
 
                     if (parsed)
                     {
-                        endDateTime = cDate;
-                        endValue = cDate;
+                        endDateTime = date;
+                        endValue = date;
                     }
                     else
                     {
