@@ -125,6 +125,14 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             return LabelBep.Mapping.FileServerEndpoint + "/" + Uri.EscapeDataString(DataBep.ValueToString);
         }
 
+        /// <summary>
+        /// The file server's download address of the stored key, named after the label's file name.
+        /// </summary>
+        private string GetDownloadLink()
+        {
+            return LabelBep.Mapping.FileServerEndpoint + @"\" + Uri.EscapeDataString(Value.ToString()) + "?fileName=" + Uri.EscapeDataString(LabelBep.ValueToString);
+        }
+
         public bool Validate()
         {
             var valid = true;
@@ -180,7 +188,7 @@ namespace Silver.Blazor.Components.BusinessEntity.Property
             }
             else
             {
-                navManager.NavigateTo(LabelBep.Mapping.FileServerEndpoint + @"\" + Uri.EscapeDataString(Value.ToString()) + "?fileName=" + Uri.EscapeDataString(LabelBep.ValueToString),false,false);
+                navManager.NavigateTo(GetDownloadLink(),false,false);
             }
         }
 
